@@ -1,0 +1,32 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class DailyRewardPrefab : MonoBehaviour {
+  public Text title;
+  public Text description;
+  public Slider progressSlider;
+  public float currentProgress;
+  public Button claimButton;
+  public Text claimButtonText;
+  public int reward;
+
+  /// <summary>
+  /// Claims the reward, moves to the next day, marks it collected (1) and restarts the day timer.
+  /// </summary>
+  public void CollectReward()
+  {
+    GameController gc = GameController.instance;
+    AudioSource aSource = GameObject.FindWithTag("MainMenuControl").GetComponent<AudioSource>();
+    gc.playerMoney += reward;
+    gc.totalmoneyEarned += reward;
+    gc.dailyRewardIndex++;
+    // dailyRewardIndex must stay within dailyRewardCollected's length after the increment.
+    gc.dailyRewardCollected[gc.dailyRewardIndex - 1] = 1;
+    gc.tempTime = System.DateTime.Now.Ticks.ToString();
+    gc.SavePlayerData();
+    gc.SaveStatsData();
+    DailyRewardManager dRM = GameObject.FindWithTag("DailyRewardManager").GetComponent<DailyRewardManager>();
+    dRM.CheckDailyReward();
+    aSource.Play();
+  }
+}
