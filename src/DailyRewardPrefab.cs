@@ -19,8 +19,8 @@ public class DailyRewardPrefab : MonoBehaviour {
     AudioSource aSource = GameObject.FindWithTag("MainMenuControl").GetComponent<AudioSource>();
     gc.playerMoney += reward;
     gc.totalmoneyEarned += reward;
-    gc.dailyRewardIndex++;
-    // dailyRewardIndex must stay within dailyRewardCollected's length after the increment.
+    // The index stops at the last of dailyRewardCollected's ten days, so day 10 comes back daily.
+    gc.dailyRewardIndex = Mathf.Min(gc.dailyRewardIndex + 1, gc.dailyRewardCollected.Length);
     gc.dailyRewardCollected[gc.dailyRewardIndex - 1] = 1;
     gc.tempTime = System.DateTime.Now.Ticks.ToString();
     gc.SavePlayerData();

@@ -1341,7 +1341,8 @@ public class GameController : MonoBehaviour
     public void PlayerAbandonedOnline()
     {
         onlineGamesPlayed++;
-        onlineRaceLosts--;
+        // Leaving counts as a loss.
+        onlineRaceLosts++;
         returningPlayer++;
         SaveStatsData();
     }
@@ -1349,7 +1350,8 @@ public class GameController : MonoBehaviour
     public void PlayerAbandonedLocal()
     {
         lanGamesPlayed++;
-        lanRaceLosts--;
+        // Leaving counts as a loss.
+        lanRaceLosts++;
         returningPlayer++;
         SaveStatsData();
     }

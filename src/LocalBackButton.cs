@@ -17,8 +17,14 @@ public class LocalBackButton : MonoBehaviour
 
 	}
 
+	/// <summary>
+	/// Leaving is recorded as a lost game and the player goes back to the menu.
+	/// </summary>
 	public void leaveTheGame ()
 	{
+		NearbyManager.instance.RaceStateAborting ();
 		NearbyManager.instance.LeaveTheGame ();
+		GameController.instance.PlayerAbandonedLocal ();
+		GameController.instance.returnMainMenu (string.Empty);
 	}
 }
