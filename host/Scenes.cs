@@ -1,7 +1,6 @@
 // The four scenes, built in code as a designer would have laid them out in the editor: 0 main menu, 1 quick race,
 // 2 online race, 3 nearby race. Each object the scripts look up by tag or name or hold in a public field, with its
 // components, children and references; objects are created in an order that lets every Awake find what it needs.
-using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -162,7 +161,7 @@ public static class Scenes
         gc.AIcar = aiCar;
         gc.opponentCarPref = opponentCar;
 
-        var cam = Make<Camera>("Main Camera", null, "MainCamera");
+        var cam = Make<Camera>("MainCamera", null, "MainCamera");
         cam.transform.position = new Vector3(0, 0, -10);
         var music = cam.gameObject.AddComponent<AudioSource>();
         music.clip = new AudioClip { name = "music" };
@@ -299,7 +298,7 @@ public static class Scenes
         Managers();
         Make<ObjectPool>("ObjectPool").objectPrefabs = new[] { road };
 
-        var cam = Make<Camera>("Main Camera", null, "MainCamera");
+        var cam = Make<Camera>("MainCamera", null, "MainCamera");
         cam.transform.position = new Vector3(2.5f, 1, -10);
         cam.gameObject.AddComponent<CameraFollow>();
         cam.gameObject.AddComponent<BlurOptimized>();

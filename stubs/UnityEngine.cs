@@ -136,7 +136,6 @@ namespace UnityEngine
         {
             foreach (var t in components) AddComponent(t);
         }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return active; } }
         public bool activeInHierarchy { get { return active && (transform.parentT is null || transform.parentT.go.activeInHierarchy); } }
         public void SetActive(bool value)
@@ -228,8 +227,8 @@ namespace UnityEngine
                 parentT?.kids.Remove(this);
                 parentT = p;
                 p?.kids.Add(this);
+                if (worldPositionStays) position = wp;
             });
-            if (worldPositionStays) position = wp;
         }
     }
 
