@@ -702,10 +702,11 @@ public class MainMenuController : MonoBehaviour {
 
 	public void CheckShopButtons(){
 
-		// Shop buttons are only updated once the purchase store reports it is initialised. Until
-		// then they keep their current state.
+		// Shop buttons are only updated once the purchase store reports it is initialised; a new
+		// menu's buttons are enabled again as the store's first report did. Until then they keep
+		// their current state.
 		if(gc.purchaseManager.isInitializedStore){
-			
+			gc.storeInitialized();
 			CheckRemoveInterButton();
 			CheckRemoveBannerButton();
 			

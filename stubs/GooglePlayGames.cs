@@ -120,8 +120,10 @@ namespace GooglePlayGames
             int first = 0;
             if (start == LeaderboardStart.PlayerCentered)
             {
+                // A player without a score has no rows around it.
                 int me = all.FindIndex(s => s.userID == player);
-                if (me < 0) { callback(new LeaderboardScoreData(false, new PlayGamesScore[0])); return; }
+                if (me < 0)
+                    all.Clear();
                 first = Math.Max(0, Math.Min(me - rowCount / 2, all.Count - rowCount));
             }
             callback(new LeaderboardScoreData(player != null, all.GetRange(first, Math.Min(rowCount, all.Count - first)).ToArray()));

@@ -39,6 +39,16 @@ public class Game : IDisposable
 
     public void Wait(float seconds) { PlayerLoop.Run(seconds); }
 
+    /// <summary>What the game prints while the action runs.</summary>
+    public string Log(Action action)
+    {
+        var o = Console.Out;
+        var w = new StringWriter();
+        Console.SetOut(w);
+        try { action(); } finally { Console.SetOut(o); }
+        return w.ToString();
+    }
+
     /// <summary>The text of the active Text named so.</summary>
     public string Text(string name)
     {
