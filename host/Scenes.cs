@@ -196,7 +196,9 @@ public static class Scenes
         mmc.quickRaceMenu = Obj("quickRaceMenu", ui, null, false);
         Fill(mmc, mmc.quickRaceMenu.transform, "quickRaceEasy", "quickRaceHard", "quickRacePro", "halfLength", "fullLength");
         mmc.onlineRaceMenu = Obj("onlineRaceMenu", ui, null, false);
-        Fill(mmc, mmc.onlineRaceMenu.transform, "incoming*", "cancelButton");
+        Fill(mmc, mmc.onlineRaceMenu.transform, "cancelButton");
+        // The pending-invitations button and label stand where an invitation can reach them while the online menu is closed.
+        Fill(mmc, mmc.raceMenu.transform, "incoming*");
         Make<Text>("Text", mmc.incomingButton.transform);
         mmc.incomingText.enabled = false;
         mmc.localLanMenu = Obj("localLanMenu", ui, null, false);
