@@ -158,7 +158,7 @@ public class NearbyMessageListener : IMessageListener
     /// <summary>
     /// Hand shake listener
     /// </summary>
-    private static bool ReadPlayerInfo(byte[] payload)
+    public static bool ReadPlayerInfo(byte[] payload)
     {
         if (payload == null || payload.Length < 1)
             return false;

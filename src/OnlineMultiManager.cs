@@ -249,37 +249,6 @@ public class OnlineMultiManager : RealTimeMultiplayerListener
         }
     }
 
-    private static bool ReadPlayerInfo(byte[] payload)
-    {
-        if (payload == null || payload.Length < 1)
-            return false;
-
-        string receivedInformations = Encoding.Default.GetString(payload, 1, payload.Length - 1);
-        string[] tokens = receivedInformations.Split(";"[0]);
-        if (tokens.Length < 8)
-            return false;
-
-        int stickerIndex, rimsIndex;
-        if (!int.TryParse(tokens[6], out stickerIndex) || !int.TryParse(tokens[7], out rimsIndex))
-            return false;
-        // 14 is the no-sticker value
-        if (stickerIndex != 14 && (stickerIndex < 0 || stickerIndex >= StickerManager.instance.stickerSprites.Length))
-            return false;
-        if (rimsIndex < 0 || rimsIndex >= RimsManager.instance.rimsSprites.Length)
-            return false;
-
-        var gc = GameController.instance;
-        gc.otherPlayerName = tokens[0];
-        gc.otherPlayerBodyColor = ColorStringConverter.instance.StringToColor(tokens[1]);
-        gc.otherPlayerRimsColor = ColorStringConverter.instance.StringToColor(tokens[2]);
-        gc.otherPlayerDiscColor = ColorStringConverter.instance.StringToColor(tokens[3]);
-        gc.otherPlayerBreakColor = ColorStringConverter.instance.StringToColor(tokens[4]);
-        gc.otherPlayerStickerColor = ColorStringConverter.instance.StringToColor(tokens[5]);
-        gc.otherPlayerStickerIndex = stickerIndex;
-        gc.otherPlayerRimsIndex = rimsIndex;
-        return true;
-    }
-
     // after the room is connected
     public void OnRealTimeMessageReceived(bool isReliable, string senderId, byte[] data)
     {
@@ -294,7 +263,8 @@ public class OnlineMultiManager : RealTimeMultiplayerListener
 
         if (header == 'I')
         {
-            if (!ReadPlayerInfo(data))
+            // the same car info layout as a Nearby handshake
+            if (!NearbyMessageListener.ReadPlayerInfo(data))
                 return;
 
             // signal that i recieved player info

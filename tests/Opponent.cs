@@ -60,6 +60,14 @@ public class Opponent : IDisposable
         return o.Substring(i, o.IndexOf('\n', i) - i).TrimEnd('\r');
     }
 
+    /// <summary>Typed lines on the test's game, its waits paced to the wall clock.</summary>
+    public static void Play(params string[] lines)
+    {
+        foreach (var l in lines)
+            if (l.StartsWith("wait ")) Live(float.Parse(l.Substring(5), System.Globalization.CultureInfo.InvariantCulture));
+            else Host.Do(l);
+    }
+
     /// <summary>Frames of the test's game paced to the wall clock, for at most `seconds` or until `done`.</summary>
     public static void Live(float seconds, Func<bool> done = null)
     {
