@@ -29,6 +29,9 @@ public class Game : IDisposable
     public void Start()
     {
         PlayerLoop.Reset();
+        // A new process would start without the race listeners (plain classes) of the last run.
+        OnlineMultiManager.sInstance = null;
+        NearbyMessageListener.sInstance = null;
         Scenes.Register();
         PlayerLoop.Boot(0);
         PlayerLoop.Run(4);

@@ -56,7 +56,8 @@ public class OnlineTests
         using (var bob = new Opponent(g, "bob"))
         {
             Names(bob);
-            Opponent.Play("MainMenuControl OpenOnlineMenu", "MainMenuControl OpenInviteMenu");
+            bob.Do("MainMenuControl OpenOnlineMenu");
+            Opponent.Play("wait 0.5", "MainMenuControl OpenOnlineMenu", "MainMenuControl OpenInviteMenu");
             bob.Until("Play Games: invitation from alice", 5);
             Assert.Equal("True", bob.Ask("incomingText", "enabled"));
             bob.Do("MainMenuControl OpenPendingInviMenu");

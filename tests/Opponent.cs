@@ -18,9 +18,6 @@ public class Opponent : IDisposable
 
     public Opponent(Game g, string player)
     {
-        // The test's game is also a fresh start: no room or listener of an earlier test left in the statics.
-        OnlineMultiManager.sInstance = null;
-        NearbyMessageListener.sInstance = null;
         var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\"")
         {
             RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false
