@@ -123,7 +123,7 @@ public class MenuTests
             Assert.True(m.garageMenu.activeSelf);
             Assert.False(m.raceMenu.activeSelf);
 
-            g.Do("MainMenuControl OpenOnlineMenu", "wait 1");
+            g.Do("raceMenu SetActive true", "MainMenuControl OpenOnlineMenu", "wait 1");
             Assert.False(m.onlineRaceMenu.activeSelf);
             Assert.False(m.disableButtonsObj.activeSelf);
             Assert.True(m.warningObject.activeSelf);

@@ -30,12 +30,11 @@ public class OnlineTests
             Opponent.Play(RaceTests.Driving(6));
             var line = GameObject.FindWithTag("FinishLine").GetComponent<OnlineGameFinishLine>();
             Opponent.Live(20, () => line.scoreTable.activeSelf);
-            bob.Until("Other Player Is Ready", 1);
 
             Assert.Equal("You Win $ 15000 Reward!", g.Text("finishText"));
             Assert.Equal(new[] { "Alice", "Bob" }, new[] { g.Text("firstPlayerName"), g.Text("secondPlayerName") });
             Assert.Equal(15000, g.gc.playerMoney);
-            Opponent.Live(3);
+            Opponent.Live(1);
             Assert.Equal("You Lost!", bob.Ask("finishText", "text"));
             Assert.Equal(new[] { "Alice", "Bob" }, new[] { bob.Ask("firstPlayerName", "text"), bob.Ask("secondPlayerName", "text") });
             Assert.Equal(g.Text("firstPlayerFinishTime"), bob.Ask("firstPlayerFinishTime", "text"));
@@ -72,6 +71,7 @@ public class OnlineTests
             Assert.Equal(0, Scene);
             Assert.Equal(new[] { 15000, 1, 1, 0 }, new[] { g.gc.playerMoney, g.gc.onlineRaceWins, g.gc.onlineGamesPlayed, g.gc.onlineRaceLosts });
             Assert.Equal(new[] { "1", "1", "0" }, new[] { bob.Ask("GameController", "onlineRaceLosts"), bob.Ask("GameController", "onlineGamesPlayed"), bob.Ask("GameController", "playerMoney") });
+            Assert.Equal("MainMenuControl", bob.Ask("MainMenuControl", "name"));
         }
     }
 

@@ -39,21 +39,22 @@ public class Opponent : IDisposable
         host.StandardInput.Flush();
     }
 
-    /// <summary>Runs the test's game paced to the wall clock, as the host runs, until the opponent has printed `text`.</summary>
-    public void Until(string text, float seconds)
+    /// <summary>Runs the test's game paced to the wall clock, as the host runs, until the opponent prints `text` (after `from`).</summary>
+    public void Until(string text, float seconds, int from = 0)
     {
-        Live(seconds, () => Output.Contains(text));
-        Assert.True(Output.Contains(text), "the opponent did not print \"" + text + "\":\n" + Output);
+        Live(seconds, () => Output.IndexOf(text, from) >= 0);
+        Assert.True(Output.IndexOf(text, from) >= 0, "the opponent did not print \"" + text + "\":\n" + Output);
     }
 
     /// <summary>The value of a member of the opponent's object, as its host prints it.</summary>
     public string Ask(string obj, string member)
     {
+        string key = obj + "." + member + " = ";
         int from = Output.Length;
         Do(obj + " " + member);
-        Until(obj + "." + member + " = ", 5);
-        string o = Output.Substring(from);
-        int i = o.IndexOf(obj + "." + member + " = ") + obj.Length + member.Length + 4;
+        Until(key, 5, from);
+        string o = Output;
+        int i = o.IndexOf(key, from) + key.Length;
         return o.Substring(i, o.IndexOf('\n', i) - i).TrimEnd('\r');
     }
 

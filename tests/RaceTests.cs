@@ -58,6 +58,7 @@ public class RaceTests
             Assert.Equal(cc.finishTime.ToString("0.00") + " sec", g.Text("firstPlayerFinishTime"));
             Assert.Equal(ai.finishTime.ToString("0.00") + " sec", g.Text("secondPlayerFinishTime"));
             Assert.Equal(cc.maxSpeed.ToString("0.00") + " km/h", g.Text("firstPlayerMaxSpeed"));
+            Assert.True(Camera.main.transform.position.x > 240);
             float time = cc.finishTime, speed = cc.maxSpeed;
 
             BackToMenu(g);
