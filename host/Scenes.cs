@@ -197,8 +197,8 @@ public static class Scenes
         Fill(mmc, mmc.quickRaceMenu.transform, "quickRaceEasy", "quickRaceHard", "quickRacePro", "halfLength", "fullLength");
         mmc.onlineRaceMenu = Obj("onlineRaceMenu", ui, null, false);
         Fill(mmc, mmc.onlineRaceMenu.transform, "cancelButton");
-        // The pending-invitations button and label stand where an invitation can reach them while the online menu is closed.
-        Fill(mmc, mmc.raceMenu.transform, "incoming*");
+        // The pending-invitations button and label stand where an invitation can reach them while the online or race menu is closed.
+        Fill(mmc, ui, "incoming*");
         Make<Text>("Text", mmc.incomingButton.transform);
         mmc.incomingText.enabled = false;
         mmc.localLanMenu = Obj("localLanMenu", ui, null, false);
