@@ -4,8 +4,8 @@ using UnityEngine;
 
 namespace GoogleMobileAds.Api
 {
-    public enum AdPosition { Top, Bottom }
-    public enum Gender { Unknown, Male, Female }
+    public enum AdPosition { Top }
+    public enum Gender { Male }
 
     public class AdSize
     {

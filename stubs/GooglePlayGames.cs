@@ -55,10 +55,9 @@ namespace GooglePlayGames
             Instance.config = configuration;
         }
 
-        public static PlayGamesPlatform Activate()
+        public static void Activate()
         {
             Debug.Log("Play Games: platform activated");
-            return Instance;
         }
 
         public static void InitializeNearby(Action<NearbyConnectionClient> callback)

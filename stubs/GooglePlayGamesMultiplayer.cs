@@ -10,7 +10,6 @@ namespace GooglePlayGames.BasicApi.Multiplayer
     public class Participant
     {
         public string ParticipantId { get; private set; }
-        public string DisplayName { get { return ParticipantId; } }
 
         internal Participant(string id)
         {
@@ -220,7 +219,7 @@ namespace GooglePlayGames.BasicApi.Multiplayer
                 foreach (Invitation invitation in Invitations())
                     if (delivered.Add(invitation.InvitationId))
                     {
-                        Debug.Log("Play Games: invitation from " + invitation.Inviter.DisplayName);
+                        Debug.Log("Play Games: invitation from " + invitation.Inviter.ParticipantId);
                         bool accepted = acceptedBeforeStart.Contains(invitation.InvitationId);
                         Relay.Run(() => platform.config.invitationDelegate(invitation, accepted));
                     }

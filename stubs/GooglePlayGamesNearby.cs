@@ -37,24 +37,18 @@ namespace GooglePlayGames.BasicApi.Nearby
     {
         public enum Status { Accepted }
 
-        public Status ResponseStatus { get; private set; }
+        public Status ResponseStatus { get { return Status.Accepted; } }
         public byte[] Payload { get; private set; }
 
-        internal ConnectionResponse(Status status, byte[] payload)
+        internal ConnectionResponse(byte[] payload)
         {
-            ResponseStatus = status;
             Payload = payload;
         }
     }
 
     public class AdvertisingResult
     {
-        public ResponseStatus Status { get; private set; }
-
-        internal AdvertisingResult(ResponseStatus status)
-        {
-            Status = status;
-        }
+        public ResponseStatus Status { get { return ResponseStatus.Success; } }
     }
 
     public interface IDiscoveryListener
@@ -112,7 +106,7 @@ namespace GooglePlayGames.BasicApi.Nearby
             requestCallback = connectionRequestCallback;
             Relay.Write(Path.Combine(Relay.Dir("nearby", "adverts"), endpointId), name);
             Debug.Log("Nearby: advertising " + name);
-            platform.Later(() => resultCallback(new AdvertisingResult(ResponseStatus.Success)));
+            platform.Later(() => resultCallback(new AdvertisingResult()));
         }
 
         public void StopAdvertising()
@@ -190,7 +184,7 @@ namespace GooglePlayGames.BasicApi.Nearby
                 {
                     requests.Remove(from);
                     connections[from] = request.Value;
-                    Relay.Run(() => request.Key(new ConnectionResponse(ConnectionResponse.Status.Accepted, letter.Value)));
+                    Relay.Run(() => request.Key(new ConnectionResponse(letter.Value)));
                 }
                 else if (f[0] == "D" && connections.TryGetValue(from, out listener))
                     Relay.Run(() => listener.OnMessageReceived(from, letter.Value, f[3] == "1"));

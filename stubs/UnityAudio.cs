@@ -17,23 +17,22 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1) { }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 }
 
 namespace UnityEngine.Audio
 {
-    public class AudioMixerGroup : Object { public AudioMixer audioMixer; }
+    public class AudioMixerGroup : Object { }
 
     public class AudioMixer : Object
     {
         Dictionary<string, float> floats = new Dictionary<string, float>();
-        AudioMixerGroup master;
         public bool SetFloat(string name, float value) { floats[name] = value; return true; }
         public bool GetFloat(string name, out float value) { return floats.TryGetValue(name, out value); }
         public AudioMixerGroup[] FindMatchingGroups(string subPath)
         {
-            return new[] { master ?? (master = new AudioMixerGroup { name = "Master", audioMixer = this }) };
+            return new[] { new AudioMixerGroup { name = "Master" } };
         }
     }
 }

@@ -7,14 +7,12 @@ using System.Linq;
 namespace UnityEngine
 {
     public class Sprite : Object { }
-    public class Renderer : Component { public bool enabled = true; }
-    public class SpriteRenderer : Renderer { public Sprite sprite; public Color color = Color.white; }
+    public class SpriteRenderer : Component { public bool enabled = true; public Sprite sprite; public Color color = Color.white; }
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        public void Play() { }
+        public void Stop() { }
     }
 
     public class Animator : Behaviour
@@ -44,11 +42,7 @@ namespace UnityEngine
     {
         public static Camera main
         {
-            get
-            {
-                var g = GameObject.FindGameObjectsWithTag("MainCamera").FirstOrDefault(o => o.GetComponent<Camera>() != null && o.GetComponent<Camera>().enabled);
-                return g == null ? null : g.GetComponent<Camera>();
-            }
+            get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.tag == "MainCamera"); }
         }
         public float aspect { get { return (float)Screen.width / Screen.height; } }
         public Vector3 WorldToScreenPoint(Vector3 position) { return position; }
@@ -56,8 +50,7 @@ namespace UnityEngine
 
     public class Texture2D : Object
     {
-        public int width, height;
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height) { }
         public void ReadPixels(Rect source, int destX, int destY) { }
         public void Apply() { }
         /// <summary>No renderer: the screen read back is blank (black).</summary>
@@ -68,22 +61,24 @@ namespace UnityEngine
     {
         public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
         {
-            localPoint = screenPoint - (Vector2)(cam == null ? rect.position : cam.WorldToScreenPoint(rect.position));
+            localPoint = screenPoint - (Vector2)cam.WorldToScreenPoint(rect.position);
             return true;
         }
     }
 
     public class AndroidJavaObject
     {
-        protected string className;
-        public AndroidJavaObject(string className, params object[] args) { this.className = className; }
-        public void Call(string methodName, params object[] args) { Print(methodName, args); }
-        public T Call<T>(string methodName, params object[] args) { Print(methodName, args); return default(T); }
+        string className;
+        public AndroidJavaObject(string className) { this.className = className; }
+        public T Call<T>(string methodName, params object[] args)
+        {
+            Console.Out.WriteLine(className + "." + methodName + "(" + string.Join(", ", args) + ")");
+            return default(T);
+        }
         public T GetStatic<T>(string fieldName)
         {
-            return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(className + "." + fieldName) : default(T);
+            return (T)(object)new AndroidJavaObject(className + "." + fieldName);
         }
-        void Print(string methodName, object[] args) { Console.Out.WriteLine(className + "." + methodName + "(" + string.Join(", ", args) + ")"); }
     }
 
     public class AndroidJavaClass : AndroidJavaObject { public AndroidJavaClass(string className) : base(className) { } }

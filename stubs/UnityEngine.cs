@@ -6,7 +6,7 @@
 //   PlayerLoop.Boot(n) loads scene n at once.  PlayerLoop.Frame() runs one 0.02 s frame.  PlayerLoop.Run(s) frames unpaced.
 //   Frame order: Time += 0.02; Start (pending); FixedUpdate; physics (motor joints, bodies, triggers); Start; Update;
 //       coroutines; animator events; LateUpdate; end-of-frame coroutines; Destroy; a pending LoadScene (new buildIndex
-//       from the next frame); key presses cleared.  PlayerLoop.quit is set by Application.Quit.
+//       from the next frame); key presses cleared.
 //   PlayerLoop.Reset() destroys all objects and clears Time, scene, prefabs, input (sceneBuilder stays).
 //   PlayerLoop.MakePrefab(root): root's hierarchy becomes an asset (no lifecycle, not found by Find*, kept by LoadScene);
 //       Instantiate(prefab) makes a live copy (fields copied, references into the copy remapped), Awake/OnEnable at once.
@@ -44,15 +44,10 @@ namespace UnityEngine
         public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
-        public static void Destroy(Object o) { if (o) PlayerLoop.destroyQueue.Add(o); }
-        public static void DontDestroyOnLoad(Object o)
-        {
-            var g = o as GameObject ?? (o as Component)?.gameObject;
-            PlayerLoop.Root(g).ddol = true;
-        }
-        public static T Instantiate<T>(T original) where T : Object { return (T)PlayerLoop.Clone(original, null, null, null); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)PlayerLoop.Clone(original, position, rotation, null); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)PlayerLoop.Clone(original, null, null, parent); }
+        public static void Destroy(GameObject o) { if (o) PlayerLoop.destroyQueue.Add(o); }
+        public static void DontDestroyOnLoad(GameObject o) { PlayerLoop.Root(o).ddol = true; }
+        public static GameObject Instantiate(GameObject original) { return PlayerLoop.Clone(original, null, null); }
+        public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation) { return PlayerLoop.Clone(original, position, rotation); }
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object
         {
@@ -67,12 +62,13 @@ namespace UnityEngine
         public Transform transform { get { return go.transform; } }
         public override string name { get { return go.name; } set { go.name = value; } }
         public string tag { get { return go.tag; } set { go.tag = value; } }
-        public bool CompareTag(string t) { return go.tag == t; }
         public T GetComponent<T>() { return go.GetComponent<T>(); }
         public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
-        public void SendMessage(string methodName, object value = null) { go.SendMessage(methodName, value); }
+        public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
+        public T[] GetComponentsInChildren<T>()
+        {
+            return PlayerLoop.Subtree(go).Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).ToArray();
+        }
     }
 
     public class Behaviour : Component
@@ -90,7 +86,6 @@ namespace UnityEngine
                     PlayerLoop.Call(m, value ? "OnEnable" : "OnDisable");
             }
         }
-        public bool isActiveAndEnabled { get { return _enabled && go != null && go.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -102,16 +97,10 @@ namespace UnityEngine
         public Coroutine StartCoroutine(string methodName, object value)
         {
             var m = PlayerLoop.Method(GetType(), methodName);
-            if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
-            {
-                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-                return null;
-            }
             var e = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null);
             return PlayerLoop.StartCo(this, e, methodName);
         }
         public void StopCoroutine(string methodName) { PlayerLoop.StopCos(c => ReferenceEquals(c.owner, this) && c.method == methodName); }
-        public void StopCoroutine(IEnumerator routine) { PlayerLoop.StopCos(c => ReferenceEquals(c.owner, this) && c.routine == routine); }
         public void StopCoroutine(Coroutine routine) { PlayerLoop.StopCos(c => c == routine); }
         public void StopAllCoroutines() { PlayerLoop.StopCos(c => ReferenceEquals(c.owner, this)); }
     }
@@ -123,7 +112,6 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public Transform transform { get; internal set; }
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -151,14 +139,9 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type, true);
             if (c is RectTransform rt)
             {
-                // A RectTransform takes the place of the plain Transform, as in Unity.
-                var old = transform;
-                rt.localPosition = old.localPosition; rt.localEulerAngles = old.localEulerAngles; rt.localScale = old.localScale;
-                rt.parentT = old.parentT; rt.kids = old.kids;
-                foreach (var k in rt.kids) k.parentT = rt;
-                if (old.parentT != null) old.parentT.kids[old.parentT.kids.IndexOf(old)] = rt;
+                // A RectTransform takes the place of the plain Transform, as in Unity (callers add it to new objects only).
                 rt.go = this; comps[0] = rt; PlayerLoop.components.Add(rt);
-                old.destroyed = true; transform = rt;
+                transform.destroyed = true; transform = rt;
                 return rt;
             }
             Attach(c);
@@ -169,24 +152,15 @@ namespace UnityEngine
 
         public T GetComponent<T>() { foreach (var c in comps) if (c is T t && !c.destroyed) return t; return default(T); }
         public T[] GetComponents<T>() { return comps.Where(c => !c.destroyed).OfType<T>().ToArray(); }
-        public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        public void SendMessage(string methodName)
         {
-            return PlayerLoop.Subtree(this).Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).ToArray();
-        }
-        public void SendMessage(string methodName, object value = null)
-        {
-            bool found = false;
-            foreach (var m in comps.OfType<MonoBehaviour>().ToArray())
-                if (PlayerLoop.Method(m.GetType(), methodName) != null) { found = true; PlayerLoop.Call(m, methodName, value); }
-            if (!found) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+            foreach (var m in comps.OfType<MonoBehaviour>().ToArray()) PlayerLoop.Call(m, methodName);
         }
 
         static IEnumerable<GameObject> Live() { return PlayerLoop.objects.Where(g => !g.destroyed && g.activeInHierarchy && !PlayerLoop.IsPrefab(g)).ToArray(); }
         public static GameObject Find(string name) { return Live().FirstOrDefault(g => g.name == name); }
         public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject FindGameObjectWithTag(string tag) { return Live().FirstOrDefault(g => g.tag == tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return Live().Where(g => g.tag == tag).ToArray(); }
     }
 
     public class Transform : Component, IEnumerable
@@ -208,15 +182,11 @@ namespace UnityEngine
             set { euler = parentT is null ? value : value - parentT.eulerAngles; }
         }
         public Quaternion rotation { get { return new Quaternion { e = eulerAngles }; } set { eulerAngles = value.e; } }
-        public Quaternion localRotation { get { return new Quaternion { e = localEulerAngles }; } set { euler = value.e; } }
         static float Deg(float a) { a %= 360f; return a < 0 ? a + 360f : a; }
         static Vector3 Norm(Vector3 v) { return new Vector3(Deg(v.x), Deg(v.y), Deg(v.z)); }
         public void Rotate(Vector3 eulers) { euler = euler + eulers; }
 
-        public Transform parent { get { return parentT; } set { SetParent(value); } }
         public Transform root { get { return parentT is null ? this : parentT.root; } }
-        public int childCount { get { return kids.Count; } }
-        public Transform GetChild(int index) { return kids[index]; }
         public IEnumerator GetEnumerator() { return kids.ToArray().GetEnumerator(); }
         public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
@@ -241,10 +211,9 @@ namespace UnityEngine
         public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
     }
 
-    public class YieldInstruction { }
-    public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class Coroutine : YieldInstruction
+    public sealed class WaitForSeconds { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
+    public sealed class WaitForEndOfFrame { }
+    public sealed class Coroutine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
@@ -263,7 +232,7 @@ namespace UnityEngine
         internal static List<GameObject> objects = new List<GameObject>();
         internal static List<Component> components = new List<Component>();
         internal static List<GameObject> created;
-        internal static List<Object> destroyQueue = new List<Object>();
+        internal static List<GameObject> destroyQueue = new List<GameObject>();
         static List<Coroutine> coroutines = new List<Coroutine>();
         static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
@@ -391,12 +360,9 @@ namespace UnityEngine
         {
             while (destroyQueue.Count > 0)
             {
-                var o = destroyQueue[0];
+                var g = destroyQueue[0];
                 destroyQueue.RemoveAt(0);
-                if (o.destroyed) continue;
-                if (o is GameObject g) DestroyNow(g);
-                else if (o is Component c) DestroyComponent(c);
-                else o.destroyed = true;
+                if (!g.destroyed) DestroyNow(g);
             }
         }
 
@@ -422,23 +388,9 @@ namespace UnityEngine
             components.RemoveAll(c => c.destroyed);
         }
 
-        static void DestroyComponent(Component c)
-        {
-            if (c is MonoBehaviour m && m.awoken)
-            {
-                if (m._enabled && m.go.activeInHierarchy) Call(m, "OnDisable");
-                Call(m, "OnDestroy");
-            }
-            c.destroyed = true;
-            c.go.comps.Remove(c);
-            components.Remove(c);
-            StopCos(x => ReferenceEquals(x.owner, c));
-        }
-
         // ---- coroutines ----
         internal static Coroutine StartCo(MonoBehaviour owner, IEnumerator routine, string method)
         {
-            if (routine == null) return null;
             if (!owner.go.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
@@ -496,9 +448,8 @@ namespace UnityEngine
         }
 
         // ---- Instantiate ----
-        internal static Object Clone(Object original, Vector3? position, Quaternion? rotation, Transform parent)
+        internal static GameObject Clone(GameObject src, Vector3? position, Quaternion? rotation)
         {
-            var src = original as GameObject ?? ((Component)original).go;
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             GameObject copy;
             cloning++;
@@ -508,14 +459,13 @@ namespace UnityEngine
                 foreach (var pair in map.ToArray())
                     if (pair.Key is Component c && !(c is Transform)) CopyFields(c, (Component)pair.Value, map);
                 copy.name = src.name + "(Clone)";
-                if (parent != null) copy.transform.SetParent(parent, false);
                 if (position.HasValue) { copy.transform.position = position.Value; copy.transform.rotation = rotation.Value; }
             }
             finally { cloning--; }
             if (loading == 0)
                 foreach (var g in Subtree(copy))
                     if (!g.destroyed && g.activeInHierarchy) WakeObject(g);
-            return original is GameObject ? copy : (Object)map[original];
+            return copy;
         }
 
         static GameObject CloneTree(GameObject src, Transform parent, Dictionary<object, object> map)
@@ -540,34 +490,14 @@ namespace UnityEngine
         {
             for (var t = src.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Transform); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(dst, Remap(f.GetValue(src), map));
+                    f.SetValue(dst, Remap(f.GetValue(src), map));
             if (src is Behaviour b) ((Behaviour)dst)._enabled = b._enabled;
         }
 
         static object Remap(object v, Dictionary<object, object> map)
         {
             object r;
-            if (v is Object) return map.TryGetValue(v, out r) ? r : v;
-            if (v is Array a)
-            {
-                var n = (Array)a.Clone();
-                if (a.Rank == 1 && !a.GetType().GetElementType().IsValueType)
-                    for (int i = 0; i < a.Length; i++) n.SetValue(Remap(a.GetValue(i), map), i);
-                return n;
-            }
-            if (v is IList l && v.GetType().IsGenericType)
-            {
-                var n = (IList)Activator.CreateInstance(v.GetType());
-                foreach (var x in l) n.Add(Remap(x, map));
-                return n;
-            }
-            if (v is IDictionary d && v.GetType().IsGenericType)
-            {
-                var n = (IDictionary)Activator.CreateInstance(v.GetType());
-                foreach (DictionaryEntry e in d) n[e.Key] = Remap(e.Value, map);
-                return n;
-            }
-            return v;
+            return v is Object && map.TryGetValue(v, out r) ? r : v;
         }
     }
 
@@ -577,10 +507,9 @@ namespace UnityEngine
         public static float deltaTime { get { return 0.02f; } }
         public static float fixedDeltaTime { get { return 0.02f; } }
         public static float smoothDeltaTime { get { return 0.02f; } }
-        public static int frameCount { get { return PlayerLoop.frame; } }
     }
 
-    public enum KeyCode { None = 0, Escape = 27 }
+    public enum KeyCode { Escape = 27 }
 
     public static class Input
     {
@@ -591,7 +520,7 @@ namespace UnityEngine
         public static void SimulateKeyUp(KeyCode key) { next.Add(key); }
         internal static void BeginFrame() { now = next; next = new HashSet<KeyCode>(); }
         internal static void EndFrame() { now.Clear(); }
-        internal static void Reset() { now.Clear(); next.Clear(); mousePosition = Vector3.zero; }
+        internal static void Reset() { now.Clear(); next.Clear(); }
     }
 
     public static class Debug
@@ -611,7 +540,7 @@ namespace UnityEngine
             get
             {
                 var f = Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt");
-                if (data != null && f == file) return data;
+                if (data != null) return data;
                 file = f;
                 data = new Dictionary<string, string>();
                 if (File.Exists(f))
@@ -624,13 +553,12 @@ namespace UnityEngine
             }
         }
         public static bool HasKey(string key) { return Data.ContainsKey(key); }
-        public static int GetInt(string key, int defaultValue = 0)
+        public static int GetInt(string key)
         {
             string v; int i;
-            return Data.TryGetValue(key, out v) && int.TryParse(v, NumberStyles.Integer, CultureInfo.InvariantCulture, out i) ? i : defaultValue;
+            return Data.TryGetValue(key, out v) && int.TryParse(v, NumberStyles.Integer, CultureInfo.InvariantCulture, out i) ? i : 0;
         }
-        public static void SetInt(string key, int value) { Data[key] = value.ToString(CultureInfo.InvariantCulture); Save(); }
-        public static void Save() { var d = Data; File.WriteAllLines(file, d.Select(p => p.Key + "=" + p.Value)); }
+        public static void SetInt(string key, int value) { Data[key] = value.ToString(CultureInfo.InvariantCulture); File.WriteAllLines(file, data.Select(p => p.Key + "=" + p.Value)); }
     }
 
     public static class Application
@@ -645,7 +573,6 @@ namespace UnityEngine
                 return p;
             }
         }
-        public static void Quit() { PlayerLoop.quit = true; }
     }
 
     public static class Screen
@@ -654,8 +581,6 @@ namespace UnityEngine
         public static int height { get { return 1080; } }
     }
 
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.Field)]
     public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
 }

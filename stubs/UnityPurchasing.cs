@@ -4,11 +4,10 @@ using System.Collections.Generic;
 namespace UnityEngine.Purchasing
 {
     public enum ProductType { Consumable, NonConsumable }
-    public enum InitializationFailureReason { PurchasingUnavailable }
+    public enum InitializationFailureReason { }
     public enum PurchaseFailureReason { PaymentDeclined }
-    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum PurchaseProcessingResult { Complete }
 
-    public interface IPurchasingModule { }
     public interface IExtensionProvider { }
 
     public interface IStoreController
@@ -25,7 +24,7 @@ namespace UnityEngine.Purchasing
         void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason);
     }
 
-    public class StandardPurchasingModule : IPurchasingModule
+    public class StandardPurchasingModule
     {
         public static StandardPurchasingModule Instance() { return new StandardPurchasingModule(); }
     }
@@ -55,7 +54,7 @@ namespace UnityEngine.Purchasing
     public class ConfigurationBuilder
     {
         internal List<ProductDefinition> products = new List<ProductDefinition>();
-        public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) { return new ConfigurationBuilder(); }
+        public static ConfigurationBuilder Instance(StandardPurchasingModule module) { return new ConfigurationBuilder(); }
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
             products.Add(new ProductDefinition { id = id });

@@ -1,45 +1,21 @@
-// Stand-in for Unity's UI (UnityEngine.UI, UnityEngine.Events): no renderer, the controls keep what is set.
-using System.Collections.Generic;
-using UnityEngine.Events;
-
+// Stand-in for Unity's UI (UnityEngine.UI): no renderer, the controls keep what is set.
 namespace UnityEngine.UI
 {
-    public class Graphic : Behaviour { public Color color = Color.white; }
-    public class Image : Graphic { public Sprite sprite; }
-    public class Text : Graphic { public string text = ""; }
+    public class Image : Behaviour { public Color color = Color.white; public Sprite sprite; }
+    public class Text : Behaviour { public string text = ""; }
 
-    public class Selectable : Behaviour
+    public class Button : Behaviour
     {
         public bool interactable = true;
-        public Graphic targetGraphic;
-        public Image image { get { return targetGraphic as Image ?? GetComponent<Image>(); } set { targetGraphic = value; } }
+        public Image targetGraphic;
+        public Image image { get { return targetGraphic; } }
     }
 
-    public class Button : Selectable
-    {
-        public class ButtonClickedEvent : UnityEvent { }
-        public ButtonClickedEvent onClick = new ButtonClickedEvent();
-    }
-
-    public class Slider : Selectable
+    public class Slider : Behaviour
     {
         float _value;
-        public float minValue = 0, maxValue = 1;
-        public float value { get { return _value; } set { _value = Mathf.Clamp(value, minValue, maxValue); } }
+        public float value { get { return _value; } set { _value = Mathf.Clamp(value, 0, 1); } }
     }
 
-    public class InputField : Selectable { public string text = ""; }
-}
-
-namespace UnityEngine.Events
-{
-    public delegate void UnityAction();
-
-    public class UnityEvent
-    {
-        List<UnityAction> listeners = new List<UnityAction>();
-        public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
-        public void Invoke() { foreach (var l in listeners.ToArray()) l(); }
-    }
+    public class InputField : Behaviour { public string text = ""; }
 }
