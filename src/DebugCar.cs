@@ -202,6 +202,10 @@ public class DebugCar : MonoBehaviour
                 break;
             case -1:
             case 1:
+            case 2:
+            case 3:
+            case 4:
+            case 5:
                 //Front one is considered to be backwheel
                 if (rb.velocity.x < minVelocity * 0.1f)
                 {
@@ -219,11 +223,6 @@ public class DebugCar : MonoBehaviour
                 // targetAngles is indexed by gear + 1, so valid gears here are -1 to 5.
                 targetWheelAngle = targetAngles[gear + 1] * gasPedalValue;
                 currentWheelTorque = CalculateTorque(currentEngineRpm);
-                break;
-            case 2:
-            case 3:
-            case 4:
-            case 5:
                 break;
         }
 

@@ -1310,6 +1310,7 @@ public class GameController : MonoBehaviour
         // of the UI calls below use them.
         Assaignments();
         GooglePlayManager.instance.OnSceneChanged();
+        mainMenuControl.CheckAudio();
         mainMenuControl.RefreshUI();
         mainMenuControl.CheckShopButtons();
         rewardManager.CheckDailyReward();

@@ -18,13 +18,16 @@ public class LocalBackButton : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Leaving is recorded as a lost game and the player goes back to the menu.
+	/// Leaving a race that is being played is recorded as a lost game; the player goes back to
+	/// the menu either way.
 	/// </summary>
 	public void leaveTheGame ()
 	{
+		bool playing = NearbyManager.instance.mraceState == NearbyManager.RaceState.Playing;
 		NearbyManager.instance.RaceStateAborting ();
 		NearbyManager.instance.LeaveTheGame ();
-		GameController.instance.PlayerAbandonedLocal ();
+		if (playing)
+			GameController.instance.PlayerAbandonedLocal ();
 		GameController.instance.returnMainMenu (string.Empty);
 	}
 }

@@ -449,7 +449,7 @@ public class MainMenuController : MonoBehaviour {
 		statsMenu.GetComponent<Image>().color = noColor;
 
 		if(!dailyRewardsMenu.GetComponent<Animator>().GetBool("HasEvent")){
-			dailyRewardsMenu.GetComponent<Image>().color = noColor;
+			dailyRewardsMenu.GetComponent<Animator>().SetBool("HasClicked",false);
 		}
 		
 		statsMenuContent.SetActive(false);
@@ -733,9 +733,15 @@ public class MainMenuController : MonoBehaviour {
 	
 	public void RemoveBannerButton(){
 		
+		// The banner exists only while it was not removed already.
+		if(!gc.hidebanner){
+			NormalAdManager.instance.HideBanner();
+		}
 		gc.hidebanner = true;
 		gc.playerMoney -= 500000;
 		gc.SavePlayerData();
+		CheckRemoveBannerButton();
+		CheckRemoveInterButton();
 		
 	}
 	
@@ -744,6 +750,8 @@ public class MainMenuController : MonoBehaviour {
 		gc.hideInter = true;
 		gc.playerMoney -= 1000000;
 		gc.SavePlayerData();
+		CheckRemoveBannerButton();
+		CheckRemoveInterButton();
 		
 	}
 	

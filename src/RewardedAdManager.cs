@@ -100,11 +100,13 @@ public class RewardedAdManager : MonoBehaviour
     }
 
     /// <summary>
-    /// A declined, skipped or failed offer waits the whole time again without touching rewardTempTime.
+    /// A declined, skipped or failed offer waits the whole time again from now: rewardTempTime is
+    /// set and saved, so the wait holds across menu loads and restarts.
     /// </summary>
     void RestartCounter()
     {
-        StopAllCoroutines();
-        StartCoroutine(Counter(waitMinutes * 60f));
+        GameController.instance.rewardTempTime = DateTime.Now.Ticks.ToString();
+        GameController.instance.SavePlayerData();
+        StartCounter();
     }
 }

@@ -66,6 +66,8 @@ public class MenuTests
             g.Do("inGameSoundButton toggleSound");
             Assert.Equal(g.gc.soundOnColor, g.gc.inGameSoundButton.image.color);
             Assert.Equal(5f, Mixer(g));
+            g.Do("FinishLine returnMainMenu", "wait 3");
+            Assert.Equal(g.gc.soundOnColor, g.gc.mainMenuControl.soundOnOff.image.color);
             g.Start();
             Assert.Equal(1, g.gc.sound);
             Assert.Equal(5f, Mixer(g));
@@ -106,6 +108,8 @@ public class MenuTests
             g.Do("MainMenuControl DailyRewardsClicked");
             Assert.True(m.dailyRewardsMenuContent.activeSelf);
             Assert.False(m.statsMenuContent.activeSelf);
+            g.Do("MainMenuControl AchievementMenuClicked");
+            Assert.False(m.dailyRewardsMenu.GetComponent<Animator>().GetBool("HasClicked"));
             g.Do("MainMenuControl LeaderBoardMenuClicked");
             Assert.True(m.leaderBoardMenuContent.activeSelf);
             Assert.False(m.dailyRewardsMenuContent.activeSelf);
@@ -169,7 +173,7 @@ public class MenuTests
             d.rpmImg = new GameObject("rpm").AddComponent<Image>();
             d.frontWheelAngleText = d.backWheelAngleText = d.skiddingText = new GameObject("text").AddComponent<Text>();
             g.Wait(0.02f);
-            d.gear = 1;
+            d.gear = 2;
             d.gasSlider.value = 1;
             g.Wait(2);
             Assert.True(d.currentEngineRpm > 750);

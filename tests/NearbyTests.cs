@@ -68,6 +68,18 @@ public class NearbyTests
     }
 
     [Fact]
+    public void Nearby_LeavingWhileWaitingForTheOpponentCountsNothing()
+    {
+        using (var g = new Game())
+        {
+            g.gc.otherPlayerInfoFinished = true;
+            g.Do("GameController StartLocalRace", "wait 3", "backButton leaveTheGame", "wait 2");
+            Assert.Equal(0, Scene);
+            Assert.Equal(new[] { 0, 0, 5000 }, new[] { g.gc.lanRaceLosts, g.gc.lanGamesPlayed, g.gc.playerMoney });
+        }
+    }
+
+    [Fact]
     public void Nearby_HandshakeRejectsABadPayload_NoRaceNoFee()
     {
         using (var g = new Game())

@@ -158,7 +158,7 @@ public class RewardTests
     }
 
     [Fact]
-    public void Job16_AnOldRewardTimeShowsTheOffer_YesPaysOnce_NoPaysNothing()
+    public void Job16_AnOldRewardTimeShowsTheOffer_YesPaysOnce_NoPaysNothingAndWaitsAgain()
     {
         using (var g = new Game())
         {
@@ -183,6 +183,8 @@ public class RewardTests
             Assert.Empty(Object.FindObjectsOfType<PopUp>());
             Assert.Equal(6000, g.gc.playerMoney);
             Assert.Equal(1, g.gc.playerAdShown);
+            g.Start();
+            Assert.Empty(Object.FindObjectsOfType<PopUp>());
         }
     }
 }

@@ -32,10 +32,15 @@ public class ShopTests
             g.gc.playerMoney = 1600000;
             g.gc.SavePlayerData();
             g.Start();
-            g.Do("MainMenuControl RemoveBannerButton", "MainMenuControl RemoveInterButton");
-            Assert.Equal(100000, g.gc.playerMoney);
-            var log = g.Log(g.Start);
             var m = g.gc.mainMenuControl;
+            var log = g.Log(() => g.Do("MainMenuControl RemoveBannerButton"));
+            Assert.Contains(Banner + "hidden", log);
+            Assert.False(m.removeBanner.interactable);
+            g.Do("MainMenuControl RemoveInterButton");
+            Assert.False(m.removeInter.interactable);
+            Assert.Equal(100000, g.gc.playerMoney);
+            log = g.Log(g.Start);
+            m = g.gc.mainMenuControl;
             Assert.True(g.gc.hidebanner && g.gc.hideInter);
             Assert.Equal(100000, g.gc.playerMoney);
             Assert.False(m.removeBanner.interactable || m.removeInter.interactable || m.removeAds.interactable);
