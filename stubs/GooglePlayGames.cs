@@ -116,16 +116,18 @@ namespace GooglePlayGames
             all.Sort((a, b) => a.value != b.value ? b.value.CompareTo(a.value) : string.CompareOrdinal(a.userID, b.userID));
             for (int i = 0; i < all.Count; i++)
                 all[i].rank = i + 1;
-            int first = 0;
+            int first = 0, end = Math.Min(rowCount, all.Count);
             if (start == LeaderboardStart.PlayerCentered)
             {
-                // A player without a score has no rows around it.
+                // Rows centred on the player, fewer at either end of the board; a player without a
+                // score has no rows around it.
                 int me = all.FindIndex(s => s.userID == player);
                 if (me < 0)
                     all.Clear();
-                first = Math.Max(0, Math.Min(me - rowCount / 2, all.Count - rowCount));
+                first = Math.Max(0, me - rowCount / 2);
+                end = Math.Min(all.Count, me - rowCount / 2 + rowCount);
             }
-            callback(new LeaderboardScoreData(player != null, all.GetRange(first, Math.Min(rowCount, all.Count - first)).ToArray()));
+            callback(new LeaderboardScoreData(player != null, all.GetRange(first, end - first).ToArray()));
         }
 
         public void LoadUsers(string[] userIds, Action<IUserProfile[]> callback)

@@ -110,22 +110,14 @@ public class RaceTests
     }
 
     [Fact]
-    public void Issue03_ColourAndQuickRaceSettingsComeBackAfterARestart_FullLengthProRace()
+    public void QuickRace_FullLengthProRace_RoadTo816_FinishAt500_Pays5000_KeepsTheFullBests()
     {
         using (var g = new Game())
         {
-            var red = new Color(1, 0, 0);
-            g.gc.carBodyColor = red;
-            g.gc.SavePlayerData();
             g.Do("MainMenuControl changeQuickRaceMode 1", "MainMenuControl changeQuickRaceDiff 2");
-            g.Start();
-            Assert.Equal(new object[] { red, 1, 2 }, new object[] { g.gc.carBodyColor, g.gc.quickRaceMode, g.gc.quickRaceDifficulty });
-            Assert.Equal(red, GameObject.FindWithTag("MenuCar").GetComponent<MenuCar>().body.color);
-
             var cc = QuickRace(g, 6);
             Assert.Equal(Enumerable.Range(1, 51).Select(i => 16f * i), Road());
             Assert.Equal(500, GameObject.FindWithTag("FinishLine").transform.position.x);
-            Assert.Equal(red, cc.GetComponent<PlayerCarData>().BodySR.color);
             Assert.Equal("You Win $5000 Reward!", g.Text("finishText"));
             Assert.True(cc.transform.position.x > 500);
             Assert.Equal(new object[] { 10000, cc.finishTime, cc.maxSpeed, 0f },

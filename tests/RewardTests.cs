@@ -127,7 +127,7 @@ public class RewardTests
     }
 
     [Fact]
-    public void Job10_SignInShowsTopThreeAndThePlayersRows_ReportsProgress_AndTheView()
+    public void Job10_SignInShowsTopThreeAndThePlayersRows_AlsoInLastPlace_ReportsProgress_AndTheView()
     {
         using (var g = new Game())
         {
@@ -150,6 +150,9 @@ public class RewardTests
             Assert.Equal(new[] { "dave", "alice", "4", "2", "erin" }, new[] { lb.winnerBeforeName, lb.winnerPlayerName, lb.winnerPlayerRank, lb.winnerPlayerScore, lb.winnerAfterName }.Select(t => t.text));
             Assert.Equal(new[] { "bob", "alice", "$ 50000", "-" }, new[] { lb.richFirstName, lb.richSecName, lb.richSecScore, lb.richThirdName }.Select(t => t.text));
             Assert.False(lb.richPlayerName.enabled);
+            File.Delete(Path.Combine(g.relay, "scores", "YOUR_WINS_LEADERBOARD_ID", "erin"));
+            g.Do("MainMenuControl LeaderBoardMenuClicked", "wait 0.1");
+            Assert.Equal(new[] { "dave", "alice", "4", "-" }, new[] { lb.winnerBeforeName, lb.winnerPlayerName, lb.winnerPlayerRank, lb.winnerAfterName }.Select(t => t.text));
             var log = g.Log(() => g.Do("MainMenuControl OpenLeaderBoardUI"));
             Assert.Contains("4. alice 2;", log);
             g.Start();
