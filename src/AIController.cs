@@ -97,8 +97,8 @@ public class AIController : MonoBehaviour {
 		if (transform.position.x > levelDistance) {
 			if (speed > 0) {
 				speed -= 0.2f;
-				frontWheel.transform.Rotate (new Vector3 (0, 0, frontWheel.transform.eulerAngles.z - (float)(speed / 3.6) * 0.001f));
-				backWheel.transform.Rotate (new Vector3 (0, 0, backWheel.transform.eulerAngles.z - (float)(speed / 3.6) * 0.001f));
+				frontWheel.transform.Rotate (new Vector3 (0, 0, -(float)(speed / 3.6) * 0.001f));
+				backWheel.transform.Rotate (new Vector3 (0, 0, -(float)(speed / 3.6) * 0.001f));
 			} else {
 				speed = 0;
 				frontWheel.transform.Rotate (new Vector3 (0, 0, (float)(speed / 3.6) * 0.001f));
@@ -116,8 +116,8 @@ public class AIController : MonoBehaviour {
 			speed = acceleration * time;
 
 			transform.position += new Vector3 (speed * Time.smoothDeltaTime, 0, 0);
-			frontWheel.transform.Rotate (new Vector3 (0, 0, frontWheel.transform.eulerAngles.z + (float)(speed / 3.6) * 0.001f));
-			backWheel.transform.Rotate (new Vector3 (0, 0, backWheel.transform.eulerAngles.z + (float)(speed / 3.6) * 0.001f));
+			frontWheel.transform.Rotate (new Vector3 (0, 0, (float)(speed / 3.6) * 0.001f));
+			backWheel.transform.Rotate (new Vector3 (0, 0, (float)(speed / 3.6) * 0.001f));
 			positionSlider.value = transform.position.x / levelDistance;
 		}
 		// maxSpeed is kept in km/h, on the reading that speed is in metres per second, hence the

@@ -58,6 +58,7 @@ public class CarController : MonoBehaviour {
   public bool playerFinished;
   public float maxSpeed;
   public bool readyTostart;
+  bool engineStarting;
 
 
   /*Multiplayer Vars*/
@@ -137,9 +138,9 @@ public class CarController : MonoBehaviour {
     // Starting is allowed only with the shift pedal fully pressed or in neutral.
     if (engineControl._shiftPedalValue == 1f || engineControl.gear == 0) {
 
-      // Guards against restarting a running engine, though repeated presses during the start
-      // sequence can launch several coroutines.
-      if (!engineControl.engineStarted) {
+      // Guards against restarting a running engine or one that is already starting.
+      if (!engineControl.engineStarted && !engineStarting) {
+        engineStarting = true;
         aSource.PlayOneShot(engineStartClip, 0.8f);
         StartCoroutine(EngineFirstStart());
       }
@@ -168,6 +169,7 @@ public class CarController : MonoBehaviour {
     // Idle rpm is the minimum pedal fraction times the red line.
     engineControl.rpm = engineControl.mingasPedalValue * engineControl.rpmRedLine;
     engineControl.engineStarted = true;
+    engineStarting = false;
     yield return new WaitForSeconds(1f);
     // Build index selects the mode: 1 quick race or tutorial, 2 online, 3 local link.
     switch (SceneManager.GetActiveScene().buildIndex) {

@@ -164,7 +164,7 @@ public class DebugCar : MonoBehaviour
 		shiftPedalValue = shiftPedalSlider.value;
 
          frontWheelAngleText.text = frontWheel.reactionTorque.ToString();
-         backWheelAngleText.text = frontWheel.jointSpeed.ToString();
+         backWheelAngleText.text = backWheel.jointSpeed.ToString();
 
             EngineUpdate();
 

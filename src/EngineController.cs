@@ -145,8 +145,8 @@ public class EngineController : MonoBehaviour
         
         cOm = cc.centerofM;
         
-        // Uses the world position of the marker as the body's center of mass.
-        rb.centerOfMass = cOm.position;
+        // Uses the marker's position on the body as the body's center of mass.
+        rb.centerOfMass = cOm.localPosition;
         
         frontWheel = cc.frontWheel;
         backWheel = cc.backWheel;
@@ -181,8 +181,7 @@ public class EngineController : MonoBehaviour
     public void gasPedalUpdate()
     {
         if (gasPedalPosition > gasPedalValue) {
-             // Pedal rises faster than it falls, and when it falls below the position it snaps to
-             // idle, not to the position.
+             // Pedal rises faster than it falls, and stops at the position either way.
              gasPedalValue = Mathf.Lerp(gasPedalValue, 1, Time.deltaTime * 2);
             if (gasPedalValue > gasPedalPosition)
             {
@@ -192,7 +191,7 @@ public class EngineController : MonoBehaviour
             gasPedalValue = Mathf.Lerp(gasPedalValue, 0, Time.deltaTime);
             if (gasPedalValue < gasPedalPosition)
             {
-                gasPedalValue = mingasPedalValue;
+                gasPedalValue = gasPedalPosition;
             }
         }
         
@@ -295,6 +294,12 @@ public class EngineController : MonoBehaviour
 
     public void Skidding()
     {
+        // A skid ends when the engine stops or the car slows to speed 1, where it is no longer checked.
+        if (skidding && (!engineStarted || rb.velocity.x <= 1)) {
+            skidding = false;
+            cc.aSource.Stop();
+            ps.Stop();
+        }
         if (engineStarted) {
             if (rb.velocity.x > 1) {
                 // Skid when the back joint is more than 4 deg/s faster than the front, checked

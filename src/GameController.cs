@@ -1043,7 +1043,7 @@ public class GameController : MonoBehaviour
 
             groundParent = GameObject.FindGameObjectWithTag("GroundParent").transform;
             finishLine = GameObject.FindGameObjectWithTag("FinishLine");
-            finishLine.transform.position += new Vector3(250, finishLine.transform.position.y, 0);
+            finishLine.transform.position = new Vector3(250, finishLine.transform.position.y, 0);
             buildRoad(halfLengthCount);
             playerTwo = Instantiate(opponentCarPref, opponentCarPref.transform.position, opponentCarPref.transform.rotation);
             opControl = playerTwo.GetComponent<OpponentController>();

@@ -65,10 +65,10 @@ public class OpponentController : MonoBehaviour {
 				transform.position = Vector3.Lerp(_startPos, _destinationPos, progress);
 			}
 			else{
-				transform.position += new Vector3(speed * Time.smoothDeltaTime,0,0);
+				transform.position += new Vector3(speed * Time.fixedDeltaTime,0,0);
 			}
-			frontWheel.transform.Rotate(new Vector3(0,0,frontWheel.transform.eulerAngles.z + (speed / 3.6f * 0.001f)));
-			backWheel.transform.Rotate(new Vector3(0,0,backWheel.transform.eulerAngles.z + (speed / 3.6f * 0.001f)));
+			frontWheel.transform.Rotate(new Vector3(0,0,(speed / 3.6f * 0.001f)));
+			backWheel.transform.Rotate(new Vector3(0,0,(speed / 3.6f * 0.001f)));
 			positionSlider.value = transform.position.x / 250;
 		}      
     }

@@ -29,6 +29,11 @@ public class NearbyTests
             Opponent.Live(20, () => line.scoreTable.activeSelf);
 
             Assert.Equal("You Win $7500 Reward!", g.Text("finishText"));
+            // The opponent's wheels turn by a little each step, with its speed.
+            var opc = Object.FindObjectOfType<OpponentController>();
+            float angle = opc.frontWheel.localEulerAngles.z;
+            g.Wait(0.02f);
+            Assert.Equal(angle + opc.speed / 3.6f * 0.001f, opc.frontWheel.localEulerAngles.z, 3);
             Assert.Equal(new[] { "Alice", "Bob" }, new[] { g.Text("firstPlayerName"), g.Text("secondPlayerName") });
             Assert.Equal(11500, g.gc.playerMoney);
             Opponent.Live(1);

@@ -50,9 +50,13 @@ public class RaceTests
             g.Do("MainMenuControl StartQuickRace", "wait 3");
             Assert.Equal(Enumerable.Range(1, 31).Select(i => 16f * i), Road());
             Drive(g, 6);
+            // The AI's wheels turn by a little each step, with its speed.
+            var ai = GameObject.FindWithTag("AICar").GetComponent<AIController>();
+            float angle = ai.frontWheel.localEulerAngles.z;
+            g.Wait(0.02f);
+            Assert.Equal(angle + ai.speed / 3.6f * 0.001f, ai.frontWheel.localEulerAngles.z, 3);
             g.Wait(25);
             var cc = Car;
-            var ai = GameObject.FindWithTag("AICar").GetComponent<AIController>();
             Assert.True(cc.playerFinished && ai.aiFinished && cc.finishTime < ai.finishTime);
             Assert.Equal("You Win $1000 Reward!", g.Text("finishText"));
             Assert.Equal(cc.finishTime.ToString("0.00") + " sec", g.Text("firstPlayerFinishTime"));
@@ -68,6 +72,37 @@ public class RaceTests
             g.Start();
             Assert.Equal(new object[] { 6000, 1, 1, time, speed },
                 new object[] { g.gc.playerMoney, g.gc.quickRaceWins, g.gc.quickGamesPlayed, g.gc.bestTimeHalf, g.gc.bestSpeedHalf });
+        }
+    }
+
+    [Fact]
+    public void QuickRace_StartPressedTwiceCountsDownOnce_EasedGasStaysAtThePedal_SkidEndsAtAStandstill()
+    {
+        using (var g = new Game())
+        {
+            PlayerPrefs.SetInt("Tutorial", 0);
+            g.Do("MainMenuControl StartQuickRace", "wait 3", "Player StartEngine", "wait 2.8", "Player StartEngine");
+            var ec = Car.engineControl;
+            Assert.False(ec.engineStarted);
+            while (!ec.engineStarted) g.Wait(0.02f);
+            float started = Time.time;
+
+            // Standing with the engine running: a skid ends at once.
+            ec.skidding = true;
+            Car.aSource.Play();
+            g.Wait(0.1f);
+            Assert.False(ec.skidding || Car.aSource.isPlaying);
+
+            // The second press started nothing more: the engine idles and the countdown ran once.
+            g.Wait(8);
+            Assert.InRange(ec.rpm, ec.rpmIdleLine - 50, ec.rpmIdleLine + 50);
+            Assert.Equal(started + 4, Car.startTime, 1);
+
+            // Gas eased from full to half: the pedal's value comes down to half and stays there.
+            g.Do("Player _gasPedalPosition 1", "wait 2", "Player _gasPedalPosition 0.5");
+            float lowest = 1;
+            for (int i = 0; i < 100; i++) { g.Wait(0.02f); lowest = System.Math.Min(lowest, ec.gasPedalValue); }
+            Assert.Equal(0.5, lowest, 3);
         }
     }
 
