@@ -31,8 +31,7 @@ public class AnchorAspectFitter : MonoBehaviour {
 			rectT.anchorMax = new Vector2 (anchorMaxX, anchorMaxY);
 		}
 		else {
-			// This branch takes the width from 0, not from anchorMinX.
-			anchorX = anchorY / currentAspect;
+			anchorX = anchorMinX + anchorY / currentAspect;
 			rectT.anchorMin = new Vector2(anchorMinX, anchorMinY);
 			rectT.anchorMax = new Vector2 (anchorX, anchorMaxY);
 		}

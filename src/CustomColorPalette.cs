@@ -112,15 +112,16 @@ public class CustomColorPalette : MonoBehaviour {
     //calc texture size(x,y)
     int rectWidth = Mathf.FloorToInt(hsvColorImg.rect.width);
     int rectHeigth = Mathf.FloorToInt(hsvColorImg.rect.height);
-    //capture screen texture at the same size of the HSV Image
+    //capture screen texture at the same size of the HSV Image, freeing the last pick's
+    if (tex != null) Destroy(tex);
     tex = new Texture2D(rectWidth, rectHeigth);
     // The screen region centred on the image's screen position, with the image's size; this
     // assumes the rect is centred on its pivot and drawn at one pixel per unit.
     tex.ReadPixels(new Rect(Camera.main.WorldToScreenPoint(hsvColorImg.position).x - rectWidth / 2f, Camera.main.WorldToScreenPoint(hsvColorImg.position).y - rectHeigth / 2f, rectWidth, rectHeigth), 0, 0);
     tex.Apply();
     //Calc clamped position from HSV Image center
-    int posX = Mathf.FloorToInt(Mathf.Clamp(pos.x + rectWidth / 2f, 0, rectWidth));
-    int posY = Mathf.FloorToInt(Mathf.Clamp(pos.y + rectHeigth / 2f, 0, rectHeigth));
+    int posX = Mathf.FloorToInt(Mathf.Clamp(pos.x + rectWidth / 2f, 0, rectWidth - 1));
+    int posY = Mathf.FloorToInt(Mathf.Clamp(pos.y + rectHeigth / 2f, 0, rectHeigth - 1));
     //get pixel from there
     chosenColor = tex.GetPixel(posX, posY);
     //fill alpha (shouldnt be <1)

@@ -11,6 +11,7 @@ public class MainMenuAnimation : MonoBehaviour {
 	private Vector3 statsPosition;
 	private Vector3 menuPosition;
 	private Vector3 defaultPosition;
+	private Vector3 viewPosition;
 	
 	private Transform camTransform;
 
@@ -33,6 +34,7 @@ public class MainMenuAnimation : MonoBehaviour {
 		// two moves fighting over the camera.
 		StopAllCoroutines();
 
+		viewPosition = statsPosition;
 		StartCoroutine(moveToPosition(statsPosition,0.2f));
 
 	}
@@ -41,6 +43,7 @@ public class MainMenuAnimation : MonoBehaviour {
 
 		StopAllCoroutines();
 		
+		viewPosition = menuPosition;
 		StartCoroutine(moveToPosition(menuPosition,0.2f));
 
 	}
@@ -49,6 +52,7 @@ public class MainMenuAnimation : MonoBehaviour {
 
 		StopAllCoroutines();
 		
+		viewPosition = defaultPosition;
 		StartCoroutine(moveToPosition(defaultPosition,0.2f));
 
 	}
@@ -80,16 +84,16 @@ public class MainMenuAnimation : MonoBehaviour {
 		StopCoroutine("shakeCamera");
 		
 		// Each finished move starts a shake, and each shake ends in another move, so the camera
-		// keeps drifting until StopAllCoroutines is called.
+		// keeps shaking around the view until StopAllCoroutines is called.
 		StartCoroutine(shakeCamera());
 
 	}
 
 	IEnumerator shakeCamera(){
 
-		float posX = camTransform.position.x;
+		float posX = viewPosition.x;
 
-		// The new x is at most 0.2 from the current x. With posX 1.75, the target falls between
+		// The new x is at most 0.2 from the view's x. With posX 1.75, the target falls between
 		// 1.55 and 1.95.
 		Vector3 nextPosition = new Vector3(Mathf.Clamp(posX + Random.Range(-0.2f,0.2f),posX-0.2f,posX+0.2f),camTransform.position.y,camTransform.position.z);
 

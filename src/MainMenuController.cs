@@ -105,7 +105,7 @@ public class MainMenuController : MonoBehaviour {
 		
 		
 		// The quiting flag blocks a second quit popup while one is open. QuitGameCancelled clears
-		// it.
+		// it, and so does the app's move to the background.
 		if(Input.GetKeyUp(KeyCode.Escape) && !quiting){
 
 			buttonAudioSource.Play();
@@ -170,6 +170,8 @@ public class MainMenuController : MonoBehaviour {
 		AndroidJavaClass unityPlayerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 		AndroidJavaObject currentActivity = unityPlayerClass.GetStatic<AndroidJavaObject>("currentActivity");
 		currentActivity.Call<bool>("moveTaskToBack", true);
+		// Back in the app, the Back key may offer to quit again.
+		quiting = false;
 	}
 
 

@@ -36,12 +36,15 @@ public class MenuCar : MonoBehaviour {
 		discF.color = gc.carDiscColor;
 		discB.color = gc.carDiscColor;
 		stickerR.color = gc.carStickerColor;
-		// Sticker index 14 means no sticker; the renderer is only enabled for other indices and is
-		// never disabled here.
+		// Sticker index 14 means no sticker; the renderer is enabled only for other indices.
 		if(gc.playerStickerIndex != 14)
 		{
 			stickerR.enabled = true;
 			stickerR.sprite = StickerManager.instance.stickerSprites[gc.playerStickerIndex];
+		}
+		else
+		{
+			stickerR.enabled = false;
 		}
 	}
 

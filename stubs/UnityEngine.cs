@@ -45,6 +45,7 @@ namespace UnityEngine
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         public static void Destroy(GameObject o) { if (o) PlayerLoop.destroyQueue.Add(o); }
+        public static void Destroy(Object o) { if (o is GameObject g) Destroy(g); }
         public static void DontDestroyOnLoad(GameObject o) { PlayerLoop.Root(o).ddol = true; }
         public static GameObject Instantiate(GameObject original) { return PlayerLoop.Clone(original, null, null); }
         public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation) { return PlayerLoop.Clone(original, position, rotation); }

@@ -88,6 +88,9 @@ public class MenuTests
             var log = g.Log(() => g.Do("PopUp yesButton true", "wait 1"));
             Assert.Equal("Exiting Game...", g.Text("fadeText"));
             Assert.Contains("currentActivity.moveTaskToBack(True)", log);
+            // Back in the app, the Back key asks again.
+            g.Do("key Escape", "wait 0.1");
+            Assert.Single(Object.FindObjectsOfType<PopUp>());
         }
     }
 
@@ -104,6 +107,10 @@ public class MenuTests
             Assert.False(m.statsAnim.GetBool("StatsOut"));
             Assert.False(m.quickRaceMenu.activeSelf);
             Assert.True(cam.position.x < -1.5f);
+            // Left on the stats view, the camera shakes around it and does not wander off.
+            float farthest = 0;
+            for (int i = 0; i < 2000; i++) { g.Wait(0.1f); farthest = System.Math.Max(farthest, System.Math.Abs(cam.position.x + 1.75f)); }
+            Assert.InRange(farthest, 0, 0.21f);
 
             g.Do("MainMenuControl DailyRewardsClicked");
             Assert.True(m.dailyRewardsMenuContent.activeSelf);
