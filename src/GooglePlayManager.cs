@@ -109,18 +109,14 @@ public class GooglePlayManager : MonoBehaviour
 
     
     /// <summary>
-    /// Returns count as it stands when this method exits, so it only reflects the invitations if
-    /// the callback has already run by then.
+    /// Hands the number of invitations to onCount once Play Games has answered.
     /// </summary>
-    public int GetInvitations()
+    public void GetInvitations(System.Action<int> onCount)
     {
-        int count = 0;
         PlayGamesPlatform.Instance.RealTime.GetAllInvitations((Invitation[] invitations) =>
         {
-            count = invitations.Length;
+            onCount(invitations.Length);
         });
-
-        return count;
     }
 
     /// <summary>
@@ -294,10 +290,10 @@ public class GooglePlayManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Like GetInvitations, this returns whatever invi holds when the method exits, which is null
-    /// unless the callback has already run.
+    /// Like GetInvitations, this hands the first pending invitation, or null, to onInvitation once
+    /// Play Games has answered.
     /// </summary>
-    public Invitation PendinInvitation()
+    public void PendinInvitation(System.Action<Invitation> onInvitation)
     {
         Invitation invi = null;
         PlayGamesPlatform.Instance.RealTime.GetAllInvitations((Invitation[] invitations) =>
@@ -310,10 +306,8 @@ public class GooglePlayManager : MonoBehaviour
             {
                 invi = null;
             }
-
+            onInvitation(invi);
         });
-
-        return invi;
     }
 
     public void StartFromOfflineInbox()

@@ -389,7 +389,7 @@ public class LeaderBoardManager : MonoBehaviour
 				{
 					if (moneyResult.Valid) 
 					{
-						// An empty but valid money result sets no text and never shows the board.
+						// An empty but valid money result sets no text.
 						if (moneyResult.Scores.Length > 0) 
 						{
 							moneyScores.Clear();
@@ -531,15 +531,14 @@ public class LeaderBoardManager : MonoBehaviour
 											} 
 											else 
 											{
-												// A failed player-centred query blanks the money top
-												// three as well, not only the rows around the
-												// player.
-												richFirstName.text = "-";
-												richFirstScore.text = "-";
-												richSecName.text = "-";
-												richSecScore.text = "-";
-												richThirdName.text = "-";
-												richThirdScore.text = "-";
+												// A failed player-centred query blanks and hides the
+												// rows around the player; the top three stay.
+												richBeforeName.text = "-";
+												richBeforeScore.text = "-";
+												richPlayerName.text = "-";
+												richPlayerScore.text = "-";
+												richAfterName.text = "-";
+												richAfterScore.text = "-";
 
 												richBeforeName.enabled = false;
 												richBeforeScore.enabled = false;
@@ -583,9 +582,8 @@ public class LeaderBoardManager : MonoBehaviour
 					} 
 					else 
 					{
-						// This branch handles an invalid money result. It sets the wins flag, not
-						// playerInRichList.
-						playerInTheList = true;
+						// This branch handles an invalid money result.
+						playerInRichList = true;
 
 						richFirstName.text = "-";
 						richFirstScore.text = "-";
@@ -604,6 +602,9 @@ public class LeaderBoardManager : MonoBehaviour
 						richPlayerScore.enabled = false;
 						richPlayerRank.enabled = false;
 					}
+
+					// Shown as the wins board is, also for an empty or invalid result.
+					moneyBoard.SetActive(true);
 				});
 
 			// The list parent becomes visible at once while the boards inside it stay hidden until

@@ -72,6 +72,7 @@ public class NearbyManager : MonoBehaviour
   public void FindAGame()
   {
           mOppenentFinished = false;
+          hosting = false;
           GameController.instance.otherPlayerInfoFinished = false;
           NearbyMessageListener.FindAGame();
 

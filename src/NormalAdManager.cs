@@ -41,6 +41,12 @@ public class NormalAdManager : MonoBehaviour
     {
         if (!GameController.instance.hideInter)
         {
+            // An earlier interstitial is unhooked and destroyed before the new one replaces it.
+            if (this.interstitial != null)
+            {
+                this.interstitial.OnAdClosed -= HandleAdClosed;
+                this.interstitial.Destroy();
+            }
             this.RequestInterstitial();
         }
     }
@@ -48,7 +54,11 @@ public class NormalAdManager : MonoBehaviour
     private void RequestBanner()
     {
         string adUnitId = "YOUR_BANNER_AD_UNIT_ID";
-        // Each call builds a new banner without destroying any earlier one.
+        // Each call destroys any earlier banner and builds a new one.
+        if (this.bannerView != null)
+        {
+            this.bannerView.Destroy();
+        }
         this.bannerView = new BannerView(adUnitId, AdSize.Banner, AdPosition.Top);
         this.bannerView.OnAdLoaded += this.HandleAdLoaded;
 

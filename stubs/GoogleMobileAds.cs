@@ -37,6 +37,7 @@ namespace GoogleMobileAds.Api
         }
         public void Show() { Debug.Log("Mobile Ads: banner " + unitId + " shown at the " + position); }
         public void Hide() { Debug.Log("Mobile Ads: banner " + unitId + " hidden"); }
+        public void Destroy() { Debug.Log("Mobile Ads: banner " + unitId + " destroyed"); }
     }
 
     public class InterstitialAd

@@ -45,6 +45,10 @@ public class NearbyTests
 
             Opponent.Play("FinishLine returnMainMenu", "wait 2");
             Assert.Equal(0, Scene);
+            // A search after the hosted race times out as a search: discovery stops, not advertising.
+            string log = g.Log(() => g.Do("MainMenuControl FindOfflineGame", "wait 8"));
+            Assert.DoesNotContain("Stoping Advertisment", log);
+            Assert.Equal("No Players Found!", g.Text("warningText"));
             g.Start();
             Assert.Equal(new[] { 11500, 1, 1 }, new[] { g.gc.playerMoney, g.gc.lanRaceWins, g.gc.lanGamesPlayed });
         }

@@ -153,6 +153,10 @@ public class RewardTests
             File.Delete(Path.Combine(g.relay, "scores", "YOUR_WINS_LEADERBOARD_ID", "erin"));
             g.Do("MainMenuControl LeaderBoardMenuClicked", "wait 0.1");
             Assert.Equal(new[] { "dave", "alice", "4", "-" }, new[] { lb.winnerBeforeName, lb.winnerPlayerName, lb.winnerPlayerRank, lb.winnerAfterName }.Select(t => t.text));
+            // An empty money board still shows.
+            Directory.Delete(Path.Combine(g.relay, "scores", "YOUR_MONEY_LEADERBOARD_ID"), true);
+            g.Do("MainMenuControl LeaderBoardMenuClicked", "wait 0.1");
+            Assert.True(lb.moneyBoard.activeSelf);
             var log = g.Log(() => g.Do("MainMenuControl OpenLeaderBoardUI"));
             Assert.Contains("4. alice 2;", log);
             g.Start();
