@@ -188,7 +188,7 @@ public class AchievementsManager : MonoBehaviour {
 			Destroy(child.gameObject);
 		}
 		CheckLocalProgress ();
-		GameObject loader = (GameObject)Instantiate(loaderPrefab, loaderPrefab.transform.position, loaderPrefab.transform.rotation);
+		GameObject loader = Instantiate(loaderPrefab, loaderPrefab.transform.position, loaderPrefab.transform.rotation);
 		loader.transform.SetParent (loaderParent.transform);
 		loader.transform.localScale = Vector3.one;
 		loader.GetComponent<RectTransform>().sizeDelta = Vector2.zero;
@@ -212,7 +212,7 @@ public class AchievementsManager : MonoBehaviour {
 					// once the tier below is claimed, so each category lists at most its current
 					// tier.
 					if (j == 0) {
-						GameObject achItem = (GameObject)Instantiate(achPrefab, achPrefab.transform.position, achPrefab.transform.rotation);
+						GameObject achItem = Instantiate(achPrefab, achPrefab.transform.position, achPrefab.transform.rotation);
 						achItem.transform.SetParent (achParent.transform);
 						achItem.transform.localScale = Vector3.one;
 						achItem.GetComponent<RectTransform>().sizeDelta = Vector2.zero;
@@ -236,7 +236,7 @@ public class AchievementsManager : MonoBehaviour {
 								// item represents the category instead.
 								continue;
 							}
-							GameObject achItem = (GameObject)Instantiate(achPrefab, achPrefab.transform.position, achPrefab.transform.rotation);
+							GameObject achItem = Instantiate(achPrefab, achPrefab.transform.position, achPrefab.transform.rotation);
 							achItem.transform.SetParent (achParent.transform);
 							achItem.transform.localScale = Vector3.one;
 							achItem.GetComponent<RectTransform>().sizeDelta = Vector2.zero;
@@ -277,7 +277,7 @@ public class AchievementsManager : MonoBehaviour {
                         // Claimed lower tiers are hidden; only a fully claimed third tier shows as
                         // COMPLETED.
                         if (j == 2) {
-							GameObject achItem = (GameObject)Instantiate(achPrefab, achPrefab.transform.position, achPrefab.transform.rotation);
+							GameObject achItem = Instantiate(achPrefab, achPrefab.transform.position, achPrefab.transform.rotation);
 							achItem.transform.SetParent (achParent.transform);
 							achItem.transform.localScale = Vector3.one;
 							achItem.GetComponent<RectTransform>().sizeDelta = Vector2.zero;
@@ -296,7 +296,7 @@ public class AchievementsManager : MonoBehaviour {
 						}
 					} else {
                         
-                        GameObject achItem = (GameObject)Instantiate(achPrefab, achPrefab.transform.position, achPrefab.transform.rotation);
+                        GameObject achItem = Instantiate(achPrefab, achPrefab.transform.position, achPrefab.transform.rotation);
                         achItem.transform.SetParent (achParent.transform);
 						achItem.transform.localScale = Vector3.one;
 						achItem.GetComponent<RectTransform>().sizeDelta = Vector2.zero;

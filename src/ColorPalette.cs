@@ -118,7 +118,7 @@ public class ColorPalette : MonoBehaviour {
   /// </summary>
   public void ApplyChangedColor() {
     if (gc.playerMoney >= gc.normalColorCost) {
-      GameObject popup = (GameObject)Instantiate(popUp, popUpParent.transform.position, popUp.transform.rotation);
+      GameObject popup = Instantiate(popUp, popUpParent.transform.position, popUp.transform.rotation);
       popup.transform.SetParent(popUpParent.transform);
       popup.transform.localScale = Vector3.one;
       // Zero sizeDelta makes the popup fill its parent's anchors.

@@ -167,7 +167,7 @@ public class CustomColorPalette : MonoBehaviour {
   /// </summary>
   public void applyCustomColor() {
     if (gc.playerMoney >= gc.customColorCost) {
-      GameObject popup = (GameObject)Instantiate(popUp, popUpParent.transform.position, popUp.transform.rotation);
+      GameObject popup = Instantiate(popUp, popUpParent.transform.position, popUp.transform.rotation);
       popup.transform.SetParent(popUpParent.transform);
       popup.transform.localScale = Vector3.one;
       popup.GetComponent<RectTransform>().sizeDelta = Vector2.zero;

@@ -70,7 +70,7 @@ public class DailyRewardManager : MonoBehaviour {
     {
       Destroy(item.gameObject);
     }
-    GameObject reward = (GameObject)Instantiate(rewardPrefab, rewardParent.transform.position, rewardPrefab.transform.rotation);
+    GameObject reward = Instantiate(rewardPrefab, rewardParent.transform.position, rewardPrefab.transform.rotation);
     reward.transform.SetParent(rewardParent.transform);
     reward.transform.localScale = Vector3.one;
     reward.GetComponent<RectTransform>().sizeDelta = Vector2.zero;

@@ -117,7 +117,7 @@ public class LeaderBoardManager : MonoBehaviour
 		signInButton.SetActive (false);
 		// A spinner is created on every call, including the signed-out path, which destroys it
 		// again before showing the sign-in button.
-		var loader = Instantiate (loaderPrefab, loaderPrefab.transform.position, loaderPrefab.transform.rotation) as GameObject;
+		var loader = Instantiate (loaderPrefab, loaderPrefab.transform.position, loaderPrefab.transform.rotation);
 		loader.transform.SetParent (loaderParent.transform);
 		loader.transform.localScale = Vector3.one;
 		// With a zero sizeDelta the spinner takes exactly the size of its parent's anchors.
@@ -633,7 +633,7 @@ public class LeaderBoardManager : MonoBehaviour
 	{
 		var returnButton = signInButton.GetComponent<Button> ();
 		returnButton.interactable = false;
-		var loader = Instantiate (loaderPrefab, loaderPrefab.transform.position, loaderPrefab.transform.rotation) as GameObject;
+		var loader = Instantiate (loaderPrefab, loaderPrefab.transform.position, loaderPrefab.transform.rotation);
 		loader.transform.SetParent (loaderParent.transform);
 		loader.transform.localScale = Vector3.one;
 		loader.GetComponent<RectTransform> ().sizeDelta = Vector2.zero;
@@ -685,9 +685,7 @@ public class LeaderBoardManager : MonoBehaviour
 		{
 			if (gc.lastReportedWinStat < gc.onlineRaceWins) 
 			{
-				// The (long) cast turns the stat into the integer type that ReportScore takes,
-				// cutting off any fraction.
-				pPlatform.ReportScore ((long)gc.onlineRaceWins, "YOUR_WINS_LEADERBOARD_ID", (bool success) => {
+				pPlatform.ReportScore (gc.onlineRaceWins, "YOUR_WINS_LEADERBOARD_ID", (bool success) => {
 					if (success) 
 					{
 						gc.lastReportedWinStat = gc.onlineRaceWins;
@@ -696,7 +694,7 @@ public class LeaderBoardManager : MonoBehaviour
 			}
 			if (gc.lastReportedMoneyStat < gc.totalmoneyEarned) 
 			{
-				pPlatform.ReportScore ((long)gc.totalmoneyEarned, "YOUR_MONEY_LEADERBOARD_ID", (bool success) => {
+				pPlatform.ReportScore (gc.totalmoneyEarned, "YOUR_MONEY_LEADERBOARD_ID", (bool success) => {
 					if (success) 
 					{
 						gc.lastReportedMoneyStat = gc.totalmoneyEarned;

@@ -125,7 +125,7 @@ public class MainMenuController : MonoBehaviour {
 	public void QuitGamePopup(){
 
 		// The size delta is zeroed after parenting, so a stretch-anchored popup fills its parent.
-		GameObject popUpObject = (GameObject)Instantiate(popUp,popUpParent.transform.position,popUp.transform.rotation);
+		GameObject popUpObject = Instantiate(popUp,popUpParent.transform.position,popUp.transform.rotation);
 
 		popUpObject.transform.SetParent(popUpParent.transform);
 		

@@ -79,7 +79,7 @@ public class OpponentController : MonoBehaviour {
 		// the car back.
 		_startPos = transform.position;
 		// Only x comes from the update; y stays at the height captured in Start.
-		_destinationPos = new Vector3(posX * 1f, positionY, 0);
+		_destinationPos = new Vector3(posX, positionY, 0);
 		_lastUpdateTime = Time.time;
 	}
 

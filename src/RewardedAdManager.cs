@@ -48,7 +48,7 @@ public class RewardedAdManager : MonoBehaviour
         int level = GameController.instance.playerAdShown + 1;
         offerAmount = level * rewardPerLevel;
 
-        GameObject popUpObject = (GameObject)Instantiate(popUp, popUpParent.transform.position, popUp.transform.rotation);
+        GameObject popUpObject = Instantiate(popUp, popUpParent.transform.position, popUp.transform.rotation);
         popUpObject.transform.SetParent(popUpParent.transform);
         popUpObject.transform.localScale = Vector3.one;
         popUpObject.GetComponent<RectTransform>().sizeDelta = Vector2.zero;
