@@ -22,7 +22,7 @@ public class CameraFollow : MonoBehaviour {
 		targetPos = m_Player.position.x + 2.5f;
 		// Lerp moves a fixed fraction of the gap each step, giving exponential easing toward 2.5
 		// units ahead of the player; y and depth stay fixed.
-		transform.position = new Vector3(Mathf.Lerp(transform.position.x, m_Player.position.x + 2.5f, Time.deltaTime * followSpeed), posY, -10f);
+		transform.position = new Vector3(Mathf.Lerp(transform.position.x, targetPos, Time.deltaTime * followSpeed), posY, -10f);
 		
 	}
 

@@ -68,8 +68,7 @@ public class EngineSoundController : MonoBehaviour
                 sound.highValue = sound.mixpoint;
             }
 
-            AudioSource aSource = new AudioSource();
-            aSource = gameObject.AddComponent<AudioSource>();
+            AudioSource aSource = gameObject.AddComponent<AudioSource>();
 
             //setup our AudioSource
             aSource.clip = engineSounds[i];
@@ -104,15 +103,13 @@ public class EngineSoundController : MonoBehaviour
                 if (i == 0)
                 {
                     // First layer plays at normal pitch at 750 rpm and scales linearly with rpm.
-                    float maxPitch = currentRpm / 750;
-                    sounds[i].pitch = maxPitch;
+                    sounds[i].pitch = currentRpm / 750;
                 }
                 else
                 {
                     // Higher layers start at pitch 1 at the previous layer's low value and reach 2
                     // at their own high value.
-                    float maxSpeed = (currentRpm - sounds[i-1].lowValue) / (sounds[i].highValue - sounds[i-1].lowValue);
-                    sounds[i].pitch = 1 + maxSpeed;
+                    sounds[i].pitch = 1 + (currentRpm - sounds[i-1].lowValue) / (sounds[i].highValue - sounds[i-1].lowValue);
                 }
 
                 if (sounds[i].startValue <= currentRpm && currentRpm <= sounds[i].lowValue)

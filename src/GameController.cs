@@ -367,161 +367,156 @@ public class GameController : MonoBehaviour
         {
             // First run: each default is set both on the field and on a local copy. Only the
             // fields reach disk, because the Save methods build new objects from the fields.
-            PlayerData loadedGameData2 = new PlayerData();
-            SettingsData loadedSettingData2 = new SettingsData();
-            PlayerStatsData loadedPlayerStats2 = new PlayerStatsData();
-            AchievementData loadedAchievementData2 = new AchievementData();
-
             hidebanner = false;
-            loadedGameData2.hideBanner = hidebanner;
+            loadedGameData.hideBanner = hidebanner;
             hideInter = false;
-            loadedGameData2.hideInter = hideInter;
+            loadedGameData.hideInter = hideInter;
 
             // Both timers start at the current tick count, stored as a string. The daily reward
             // and rewarded ad counters measure time from this value.
             tempTime = System.DateTime.Now.Ticks.ToString();
-            loadedGameData2.tempTime = tempTime;
+            loadedGameData.tempTime = tempTime;
             rewardTempTime = tempTime;
-            loadedGameData2.rewardTempTime = rewardTempTime;
+            loadedGameData.rewardTempTime = rewardTempTime;
             
             dailyRewardIndex = 1;
-            loadedGameData2.dailyRewardIndex = dailyRewardIndex;
+            loadedGameData.dailyRewardIndex = dailyRewardIndex;
             
             playerAdShown = 0;
-            loadedGameData2.playerAdShown = playerAdShown;
+            loadedGameData.playerAdShown = playerAdShown;
 
             // Assigning through the property plays the coin sound and refreshes the money display
             // for the starting 5000.
             playerMoney = 5000;
-            loadedGameData2.playerMoney = playerMoney;
+            loadedGameData.playerMoney = playerMoney;
             
             playerName = string.Empty;
-            loadedGameData2.playerName = playerName;
+            loadedGameData.playerName = playerName;
             
             carBodyColor = Color.white;
-            loadedGameData2.bodyColor = carBodyColor.ToString();
+            loadedGameData.bodyColor = carBodyColor.ToString();
 
             carStickerColor = Color.black;
-            loadedGameData2.stickerColor = carStickerColor.ToString();
+            loadedGameData.stickerColor = carStickerColor.ToString();
 
             carRimsColor = Color.white;
-            loadedGameData2.rimsColor = carRimsColor.ToString();
+            loadedGameData.rimsColor = carRimsColor.ToString();
 
             carBreakColor = Color.white;
-            loadedGameData2.breakColor = carBreakColor.ToString();
+            loadedGameData.breakColor = carBreakColor.ToString();
 
             carDiscColor = Color.white;
-            loadedGameData2.discColor = carDiscColor.ToString();
+            loadedGameData.discColor = carDiscColor.ToString();
 
             // Sticker index 14 means no custom sticker. The race setup skips the sprite lookup for
             // this value.
             playerStickerIndex = 14;
-            loadedGameData2.customStickerIndex = playerStickerIndex;
+            loadedGameData.customStickerIndex = playerStickerIndex;
             
             playerRimsIndex = 0;
-            loadedGameData2.rimsIndex = playerRimsIndex;
+            loadedGameData.rimsIndex = playerRimsIndex;
 
-            loadedGameData2.android_Id = "0";
+            loadedGameData.android_Id = "0";
            
             sound = 1;
-            loadedSettingData2.sound = sound;
+            loadedSettingData.sound = sound;
             
             quickRaceDifficulty = 0;
-            loadedSettingData2.quickRaceDifficulty = 0;
+            loadedSettingData.quickRaceDifficulty = 0;
             
             quickRaceMode = 0 ;
-            loadedSettingData2.quickRaceMode = 0;
+            loadedSettingData.quickRaceMode = 0;
             
             //player stats
             quickRaceWins = 0;
-            loadedPlayerStats2.quickRaceWins = quickRaceWins;
+            loadedPlayerStats.quickRaceWins = quickRaceWins;
             
             quickRaceLosts = 0;
-            loadedPlayerStats2.quickRaceLosts = quickRaceLosts;
+            loadedPlayerStats.quickRaceLosts = quickRaceLosts;
             
             quickRaceDraws = 0;
-            loadedPlayerStats2.quickRaceDraws = quickRaceDraws;
+            loadedPlayerStats.quickRaceDraws = quickRaceDraws;
 
             onlineRaceWins = 0;
-            loadedPlayerStats2.onlineRaceWins = onlineRaceWins;
+            loadedPlayerStats.onlineRaceWins = onlineRaceWins;
 
             onlineRaceLosts = 0;
-            loadedPlayerStats2.onlineRaceLosts = onlineRaceLosts;
+            loadedPlayerStats.onlineRaceLosts = onlineRaceLosts;
 
             onlineRaceDraws = 0;
-            loadedPlayerStats2.onlineRaceDraws = onlineRaceDraws;
+            loadedPlayerStats.onlineRaceDraws = onlineRaceDraws;
 
             lanRaceWins = 0;
-            loadedPlayerStats2.lanRaceWins = lanRaceWins;
+            loadedPlayerStats.lanRaceWins = lanRaceWins;
 
             lanRaceLosts = 0;
-            loadedPlayerStats2.lanRaceLosts = lanRaceLosts;
+            loadedPlayerStats.lanRaceLosts = lanRaceLosts;
 
             lanRaceDraws = 0 ;
-            loadedPlayerStats2.lanRaceDraws = lanRaceDraws;
+            loadedPlayerStats.lanRaceDraws = lanRaceDraws;
 
             quickGamesPlayed = 0;
-            loadedPlayerStats2.quickGamesPlayed = quickGamesPlayed;
+            loadedPlayerStats.quickGamesPlayed = quickGamesPlayed;
 
             onlineGamesPlayed = 0;
-            loadedPlayerStats2.onlineGamesPlayed = onlineGamesPlayed;
+            loadedPlayerStats.onlineGamesPlayed = onlineGamesPlayed;
 
             lanGamesPlayed = 0;
-            loadedPlayerStats2.lanGamesPlayed = lanGamesPlayed;
+            loadedPlayerStats.lanGamesPlayed = lanGamesPlayed;
 
             totalmoneyEarned = 0;
-            loadedPlayerStats2.totalmoneyEarned = totalmoneyEarned;
+            loadedPlayerStats.totalmoneyEarned = totalmoneyEarned;
             
             totalmoneySpend = 0;
-            loadedPlayerStats2.totalmoneySpend = totalmoneySpend;
+            loadedPlayerStats.totalmoneySpend = totalmoneySpend;
             
             returningPlayer = 0;
-            loadedPlayerStats2.returningPlayer=returningPlayer;
+            loadedPlayerStats.returningPlayer=returningPlayer;
             
             bestSpeedHalf = 0;
-            loadedPlayerStats2.bestSpeedHalf = bestSpeedHalf;
+            loadedPlayerStats.bestSpeedHalf = bestSpeedHalf;
             
             bestTimeHalf = 0;
-            loadedPlayerStats2.bestTimeHalf = bestTimeHalf;
+            loadedPlayerStats.bestTimeHalf = bestTimeHalf;
             
             bestSpeedFull = 0;
-            loadedPlayerStats2.bestSpeedFull = bestSpeedFull;
+            loadedPlayerStats.bestSpeedFull = bestSpeedFull;
 
             bestTimeFull = 0;
-            loadedPlayerStats2.bestTimeFull = bestTimeFull;
+            loadedPlayerStats.bestTimeFull = bestTimeFull;
 
             lastReportedWinStat = 0;
-            loadedPlayerStats2.lastReportedWinStat = lastReportedWinStat;
+            loadedPlayerStats.lastReportedWinStat = lastReportedWinStat;
             
             lastReportedMoneyStat = 0;
-            loadedPlayerStats2.lastReportedMoneyStat = lastReportedMoneyStat;
+            loadedPlayerStats.lastReportedMoneyStat = lastReportedMoneyStat;
 
             // One loop covers all three array lengths. The i < 9 and i < 10 guards keep the
             // shorter arrays in range.
             for (int i = 0; i < 27; i++)
             {
                 status[i] = 0;
-                loadedAchievementData2.status[i] = 0;
+                loadedAchievementData.status[i] = 0;
                 reward[i] = 0;
-                loadedAchievementData2.reward[i] = 0;
+                loadedAchievementData.reward[i] = 0;
                 syncronised[i] = 0;
-                loadedAchievementData2.syncronised[i] = 0;
+                loadedAchievementData.syncronised[i] = 0;
                 if (i < 9)
                 {
                     currentProgress[i] = 0;
-                    loadedAchievementData2.currentProgress[i] = 0;
+                    loadedAchievementData.currentProgress[i] = 0;
                 }
                 if (i < 10)
                 {
                     dailyRewardCollected[i] = 0;
-                    loadedGameData2.dailyRewardCollected[i] = 0;
+                    loadedGameData.dailyRewardCollected[i] = 0;
                 }
             }
 
             // The first daily reward slot starts with the value 2. DailyRewardManager reads this
             // array.
             dailyRewardCollected[0] = 2;
-            loadedGameData2.dailyRewardCollected[0] = 2;
+            loadedGameData.dailyRewardCollected[0] = 2;
             
             // Writes all four files so that the next launch takes the load path.
             SavePlayerData();
@@ -829,9 +824,8 @@ public class GameController : MonoBehaviour
     /// </summary>
     public void StartQuickRace()
     {
-        int quickMode = quickRaceMode;
         gameMode= 0;
-        if (quickMode == 0)//halfgame
+        if (quickRaceMode == 0)//halfgame
         {
             StartCoroutine(halfSingleLevel());
         }

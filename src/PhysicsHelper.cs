@@ -8,8 +8,6 @@ public class PhysicsHelper{
 	/// Converts revolutions per minute to radians per second, e.g. 60 rpm gives 2π ≈ 6.28.
 	/// </summary>
 	public static float rpmToAngularVelocity(float rpm) {
-		float result = rpm * 2.0f * Mathf.PI / 60.0f;
-
-		return result;
+		return rpm * 2.0f * Mathf.PI / 60.0f;
 	}
 }
