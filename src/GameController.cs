@@ -1183,9 +1183,8 @@ public class GameController : MonoBehaviour
         if (playerTwo.GetComponent<OpponentController>().readyToStart == true)
         {
             Debug.Log("Other Player Is Ready");
-            // The 5000 fee is hard-coded here and is not read from onlineMatchCost.
-            playerMoney -= 5000;
-            totalmoneySpend += 5000;
+            playerMoney -= onlineMatchCost;
+            totalmoneySpend += onlineMatchCost;
             OnlineMultiManager.Instance.RaceStatePlaying();
             // Both files are saved right away, so the fee stays paid even if the race is
             // abandoned.
@@ -1360,13 +1359,13 @@ public class GameController : MonoBehaviour
         onlineGamesPlayed++;
         onlineRaceWins++;
         returningPlayer++;
-        playerMoney += 15000;
-        totalmoneyEarned += 15000;
+        playerMoney += onlineMatchReward;
+        totalmoneyEarned += onlineMatchReward;
 
         // Progress slots 0, 1 and 8 count wins, money earned and online results. Slot 5 is also
         // advanced here.
         currentProgress[0] = currentProgress[0] + 1;//win 
-        currentProgress[1] = currentProgress[1] + 15000;//money earned
+        currentProgress[1] = currentProgress[1] + onlineMatchReward;//money earned
         currentProgress[5] = currentProgress[5] + 1;
         currentProgress[8] = currentProgress[8] + 1; //online
 
