@@ -94,13 +94,14 @@ public class AchievementsManager : MonoBehaviour {
 	public void CheckAchToSave () {
 		CheckLocalProgress ();
 		bool achievementToSave = false;
-		int a = -1;
-		// i steps through the first tier of each category, and a is that category's progress slot.
+		int categoryIndex = -1;
+		// i steps through the first tier of each category, and categoryIndex is that category's
+		// progress slot.
 		for (int i = 0; i < 27; i += 3) {
-			a++;
+			categoryIndex++;
 			for (int j = 0; j < 3; j++) {
-				if (gc.currentProgress [a] >= achievementTargets [j + i]) {
-					if (gc.currentProgress [a] >= achievementTargets [j + i]) {
+				if (gc.currentProgress [categoryIndex] >= achievementTargets [j + i]) {
+					if (gc.currentProgress [categoryIndex] >= achievementTargets [j + i]) {
 						if (gc.status [j + i] == 0) {
 							// A higher tier unlocks only once the tier below is both unlocked and
 							// its reward claimed, so tiers open one at a time even if progress
@@ -134,12 +135,12 @@ public class AchievementsManager : MonoBehaviour {
 		CheckLocalProgress ();
 		bool achievementToSave = false;
 		bool syncStatus = false;
-		int a = -1;
+		int categoryIndex = -1;
 		for (int i = 0; i < 27; i += 3) {
-			a++;
+			categoryIndex++;
 			for (int j = 0; j < 3; j++) {
-				if (gc.currentProgress [a] >= achievementTargets [j + i]) {
-					if (gc.currentProgress [a] >= achievementTargets [j + i]) {
+				if (gc.currentProgress [categoryIndex] >= achievementTargets [j + i]) {
+					if (gc.currentProgress [categoryIndex] >= achievementTargets [j + i]) {
 						if (gc.status [j + i] == 0) {
 							if (j > 0) {
 								if (gc.status [j + i - 1] == 1 && gc.reward [j + i - 1] == 1) {

@@ -21,9 +21,9 @@ public class DailyRewardManager : MonoBehaviour {
     
 
     // Both strings must parse as Int64 or Convert throws.
-    double tempElapTime = Convert.ToInt64(timeNow);
-    double finalTime = Convert.ToInt64(timeTemp);
-    double timeDifference = tempElapTime - finalTime;
+    double nowTicks = Convert.ToInt64(timeNow);
+    double savedTicks = Convert.ToInt64(timeTemp);
+    double timeDifference = nowTicks - savedTicks;
 
     // 600,000,000 ticks equal one minute (100 ns ticks), so 1440 is one day.
     timeDifference /= 600000000f; //convert time into min.

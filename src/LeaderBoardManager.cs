@@ -631,18 +631,18 @@ public class LeaderBoardManager : MonoBehaviour
 	/// </summary>
 	IEnumerator LeaderBoardSignIn()
 	{
-		var returnButton = signInButton.GetComponent<Button> ();
-		returnButton.interactable = false;
+		var button = signInButton.GetComponent<Button> ();
+		button.interactable = false;
 		var loader = Instantiate (loaderPrefab, loaderPrefab.transform.position, loaderPrefab.transform.rotation);
 		loader.transform.SetParent (loaderParent.transform);
 		loader.transform.localScale = Vector3.one;
 		loader.GetComponent<RectTransform> ().sizeDelta = Vector2.zero;
-		var mAuthenticating = true;
+		var authenticating = true;
 
 		// The false argument asks for an interactive sign-in, not a silent one.
 		PlayGamesPlatform.Instance.Authenticate ((bool success) => 
 			{
-				mAuthenticating = false;
+				authenticating = false;
 
 				if (success) 
 				{
@@ -653,7 +653,7 @@ public class LeaderBoardManager : MonoBehaviour
 
 		// Polls every half second. If the callback never arrives, this coroutine and its spinner
 		// stay alive.
-		while (mAuthenticating) 
+		while (authenticating) 
 		{
 			yield return new WaitForSeconds (0.5f);
 		}
@@ -666,7 +666,7 @@ public class LeaderBoardManager : MonoBehaviour
 		{
 			// The button is enabled again only on failure. After success it stays non-interactive,
 			// and GetScores hides it.
-			returnButton.interactable = true;
+			button.interactable = true;
 			GameObject.FindWithTag ("MainMenuControl").GetComponent<MainMenuController> ().DisplayWarning ("Sign-In Failed");
 		}
 		// GetScores creates its own spinner, so this one is removed after the result is known on

@@ -275,9 +275,9 @@ public class NearbyMessageListener : IMessageListener
         {
             // Floats use this device's byte order; both sides write with BitConverter, so the same
             // order is assumed.
-            float ppx = System.BitConverter.ToSingle(data, 1);
-            float ppy = System.BitConverter.ToSingle(data, 5);
-            GameController.instance.playerTwo.GetComponent<OpponentController>().SetCarInformation(ppx, ppy);
+            float posX = System.BitConverter.ToSingle(data, 1);
+            float speed = System.BitConverter.ToSingle(data, 5);
+            GameController.instance.playerTwo.GetComponent<OpponentController>().SetCarInformation(posX, speed);
         } else if (header == 'F')
         {
             // game finished

@@ -273,9 +273,9 @@ public class OnlineMultiManager : RealTimeMultiplayerListener
         }
         else if (header == 'U')
         {
-            float ppx = System.BitConverter.ToSingle(data, 1);
-            float ppy = System.BitConverter.ToSingle(data, 5);
-            GameController.instance.playerTwo.GetComponent<OpponentController>().SetCarInformation(ppx, ppy);
+            float posX = System.BitConverter.ToSingle(data, 1);
+            float speed = System.BitConverter.ToSingle(data, 5);
+            GameController.instance.playerTwo.GetComponent<OpponentController>().SetCarInformation(posX, speed);
         }
         else if (header == 'F')
         {
