@@ -6,7 +6,7 @@ public class GarageTests
     static readonly Color red = new Color(1, 0, 0), black = Color.black;
 
     [Fact]
-    public void Job06_PresetColourPreviewsPaysOnYesIsSavedAndCancelRestores()
+    public void PresetColourPreviewsPaysOnYesIsSavedAndCancelRestores()
     {
         using (var g = new Game())
         {
@@ -35,7 +35,7 @@ public class GarageTests
     }
 
     [Fact]
-    public void Job07_CustomColourPickedFromTheImagePays30000()
+    public void CustomColourPickedFromTheImagePays30000()
     {
         using (var g = new Game())
         {

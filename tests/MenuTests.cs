@@ -9,7 +9,7 @@ public class MenuTests
     static float Mixer(Game g) { float v; g.gc.aMixer.GetFloat("MyExposedParam", out v); return v; }
 
     [Fact]
-    public void Job02_SetPlayerNameSavesItAndAnEmptyFieldIsIgnored()
+    public void SetPlayerNameSavesItAndAnEmptyFieldIsIgnored()
     {
         using (var g = new Game())
         {
@@ -26,7 +26,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job03_QuickRaceLengthAndDifficultyAreShownAndSaved()
+    public void QuickRaceLengthAndDifficultyAreShownAndSaved()
     {
         using (var g = new Game())
         {
@@ -49,7 +49,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job17_SoundTurnsOffInTheMenuAndOnInARaceAndIsSaved()
+    public void SoundTurnsOffInTheMenuAndOnInARaceAndIsSaved()
     {
         using (var g = new Game())
         {
@@ -76,7 +76,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job18_BackKeyAsksThenFadesAndMovesTheAppToTheBackground()
+    public void BackKeyAsksThenFadesAndMovesTheAppToTheBackground()
     {
         using (var g = new Game())
         {
@@ -95,7 +95,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job19_MenuNavigation()
+    public void MenuNavigation()
     {
         using (var g = new Game())
         {
@@ -149,7 +149,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job20_LayoutWarningCloseCarColoursAndDebugCar()
+    public void LayoutWarningCloseCarColoursAndDebugCar()
     {
         using (var g = new Game())
         {

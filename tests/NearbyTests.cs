@@ -15,7 +15,7 @@ public class NearbyTests
     }
 
     [Fact]
-    public void Job12_NearbyRace_HostAndFinder_PayTheFee_TheFasterIsPaid7500()
+    public void NearbyRace_HostAndFinder_PayTheFee_TheFasterIsPaid7500()
     {
         using (var g = new Game())
         using (var bob = new Opponent(g, ""))

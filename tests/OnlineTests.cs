@@ -15,7 +15,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void Job11_QuickMatchOnlineRace_BothPayTheFee_TheFasterIsPaid15000()
+    public void QuickMatchOnlineRace_BothPayTheFee_TheFasterIsPaid15000()
     {
         using (var g = new Game("alice"))
         using (var bob = new Opponent(g, "bob"))

@@ -42,7 +42,7 @@ public class RaceTests
     }
 
     [Fact]
-    public void Job04_QuickRaceWinShowsTheTableAndTheMenuGetsTheSavedStats()
+    public void QuickRaceWinShowsTheTableAndTheMenuGetsTheSavedStats()
     {
         using (var g = new Game())
         {

@@ -12,7 +12,7 @@ public class RewardTests
     static DailyRewardPrefab Day() { return Object.FindObjectOfType<DailyRewardPrefab>(); }
 
     [Fact]
-    public void Job08_ProgressUnlocksATier_ClaimPays_SyncsToPlayGames()
+    public void ProgressUnlocksATier_ClaimPays_SyncsToPlayGames()
     {
         using (var g = new Game("alice"))
         {
@@ -62,7 +62,7 @@ public class RewardTests
     }
 
     [Fact]
-    public void Job09_ClaimingDayOnePays2000AndStartsTheTimerForDayTwo()
+    public void ClaimingDayOnePays2000AndStartsTheTimerForDayTwo()
     {
         using (var g = new Game())
         {
@@ -127,7 +127,7 @@ public class RewardTests
     }
 
     [Fact]
-    public void Job10_SignInShowsTopThreeAndThePlayersRows_AlsoInLastPlace_ReportsProgress_AndTheView()
+    public void SignInShowsTopThreeAndThePlayersRows_AlsoInLastPlace_ReportsProgress_AndTheView()
     {
         using (var g = new Game())
         {
@@ -165,7 +165,7 @@ public class RewardTests
     }
 
     [Fact]
-    public void Job16_AnOldRewardTimeShowsTheOffer_YesPaysOnce_NoPaysNothingAndWaitsAgain()
+    public void AnOldRewardTimeShowsTheOffer_YesPaysOnce_NoPaysNothingAndWaitsAgain()
     {
         using (var g = new Game())
         {

@@ -7,7 +7,7 @@ public class ShopTests
     const string Banner = "banner YOUR_BANNER_AD_UNIT_ID ", Inter = "interstitial YOUR_INTERSTITIAL_AD_UNIT_ID ";
 
     [Fact]
-    public void Job13_AdsShowAtStartAndBackInTheMenu_TheBannerHidesWhenARaceStarts()
+    public void AdsShowAtStartAndBackInTheMenu_TheBannerHidesWhenARaceStarts()
     {
         using (var g = new Game())
         {
@@ -25,7 +25,7 @@ public class ShopTests
     }
 
     [Fact]
-    public void Job14_RemoveAdsWithGameMoneyTakesTheMoneyAndNoAdComesAfterARestart()
+    public void RemoveAdsWithGameMoneyTakesTheMoneyAndNoAdComesAfterARestart()
     {
         using (var g = new Game())
         {
@@ -65,7 +65,7 @@ public class ShopTests
     }
 
     [Fact]
-    public void Job15_StoreEnablesItsButtons_UnpaidBuysNothing_PaidMoneyAndAdRemovalStay()
+    public void StoreEnablesItsButtons_UnpaidBuysNothing_PaidMoneyAndAdRemovalStay()
     {
         using (var g = new Game())
         {

@@ -5,7 +5,7 @@ using Xunit;
 public class StartTests
 {
     [Fact]
-    public void Job01_FirstStartMakesTheSaveAndLaterStartsLoadIt()
+    public void FirstStartMakesTheSaveAndLaterStartsLoadIt()
     {
         using (var g = new Game())
         {

@@ -5,7 +5,7 @@ using Xunit;
 public class TutorialTests
 {
     [Fact]
-    public void Job05_FirstQuickRaceLeadsThroughTheTutorial_TheNextCountsDownOnceTheEngineRuns()
+    public void FirstQuickRaceLeadsThroughTheTutorial_TheNextCountsDownOnceTheEngineRuns()
     {
         using (var g = new Game())
         {
